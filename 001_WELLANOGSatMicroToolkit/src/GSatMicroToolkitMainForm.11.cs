@@ -1,0 +1,108 @@
+using System;
+using System.Windows.Forms;
+
+namespace WELLANO.GSatMicroToolkit
+{
+    public partial class GSatMicroToolkitMainForm : Form
+    {
+        #region Private Methods
+
+        private double ATan2(double y, double x)
+        {
+            var num = 0d;
+            num = Math.Atan(y / x);
+            if (x < 0.0)
+                num += Math.PI;
+            if (y < 0.0 & x > 0.0)
+                num += 6.283185307179586;
+            return num;
+        }
+
+        public double ATan2d(double y, double x)
+        {
+            if (x < 0.0)
+                return DEGS * Math.Atan(y / x) - 180.0;
+            return DEGS * Math.Atan(y / x);
+        }
+
+        private void ConvertCoordinates(DateTime time, double latitude, double longitude, double ra, double dec,
+            ref double altitude, ref double azimuth)
+        {
+            var num1 = LocalSiderealTime(time, longitude);
+            // Hour angle (LST - ra) is in hours, so 15.0 turns it into degrees before RADS; dec is
+            // used as radians without conversion.
+            var num2 = Math.Cos(15.0 * (num1 - ra) * RADS) * Math.Cos(dec);
+            var num3 = Math.Sin(15.0 * (num1 - ra) * RADS) * Math.Cos(dec);
+            var num4 = Math.Sin(dec);
+            var x = num2 * Math.Sin(latitude * RADS) - num4 * Math.Cos(latitude * RADS);
+            double y = num3;
+            double num5 = (num2 * Math.Cos(latitude * RADS)) + (num4 * Math.Sin(latitude * RADS));
+            // Adding 180 and wrapping with Rev gives an azimuth in [0, 360).
+            azimuth = Rev(ATan2d(y, x) + 180.0);
+            altitude = ATan2d(num5, Math.Sqrt(x * x + y * y));
+        }
+
+        private double LocalSiderealTime(DateTime time, double longitude)
+        {
+            var num = SiderealTime(time);
+            var hour = time.Hour;
+            var minute = time.Minute;
+            var second = time.Second;
+            // Sidereal time at 0h on the date, plus elapsed clock time scaled by 1.00273790935
+            // sidereal hours per solar hour; 12h solar adds about 12.0329h.
+            var num2 = num + (1.00273790935 * (hour + (((minute + (second / 60.0)) / 60.0))));
+            double num3 = longitude / 15.0;
+            // Adds east longitude in hours (degrees / 15), then wraps into 0–24; a result of
+            // exactly 24.0 is left as is.
+            for (num2 += num3; num2 < 0.0; num2 += 24.0)
+            {
+            }
+            for (; num2 > 24.0; num2 -= 24.0)
+            {
+            }
+            return num2;
+        }
+
+        public double SiderealTime(DateTime time)
+        {
+            // Julian centuries from J2000.0 (JD 2451545.0).
+            var num1 = (JulianDate(time) - 2451545.0) / 36525.0;
+            var num2 = 100.46061837 + (num1 * (36000.770053608 + (num1 * (0.000387933 - (num1 / 38710000.0)))));
+            return Rev(num2) / 15.0;
+        }
+
+        private double Rev(double angle)
+        {
+            // Wraps any angle into [0, 360), negatives too: -30 becomes 330.
+            return angle - (Math.Floor(angle / 360.0) * 360.0);
+        }
+
+        private double JulianDate(DateTime time)
+        {
+            var num1 = time.Month;
+            var year = time.Year;
+            // January and February count as months 13 and 14 of the previous year, so the leap day
+            // falls at the end of the counted year.
+            if (num1 < 3)
+            {
+                num1 += 12;
+                --year;
+            }
+            var num2 = Math.Floor(year / 100.0);
+            // Gregorian century correction; for year 2000 it is 2 - 20 + 5 = -13.
+            var num3 = (2.0 - num2) + Math.Floor(num2 / 4.0);
+            return (Math.Floor(365.25 * (year + 4716)) + Math.Floor(30.6001 * (num1 + 1)) + time.Day + num3) - 1524.5;
+        }
+
+        #endregion
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.components != null)
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
