@@ -1,5 +1,7 @@
 namespace WELLANO.Shared
 {
+	public enum InitialCrcValue { Zeros }
+
 	/// <summary>
 	/// Table-driven 16-bit CRC with polynomial 0x1021, shifting the most significant bit first.
 	/// </summary>
