@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Reflection;
+using System.Windows.Forms;
+using WELLANO.GSatMicroToolkit;
+using WELLANO.Shared;
+
+// The main window keeps a static reference to itself, so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GSatMicroToolkit.Tests
+{
+    /// <summary>Opens the main window as Main does and reaches its members by name.</summary>
+    static class Ui
+    {
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// Opens the window as Main does, started with the given command line. The form parses the
+        /// process command line, which here is the test host's own (--port N --endpoint ...): the
+        /// error dialog that CommandLineOptions shows for it is answered No, and the options are
+        /// parsed again from <paramref name="args"/> before the window loads.
+        /// </summary>
+        public static GSatMicroToolkitMainForm NewForm(params string[] args)
+        {
+            GSatMicroToolkitMainForm form;
+            using (var answer = new Timer { Interval = 50 })
+            {
+                answer.Tick += (s, e) => AnswerDialogs("MessageBoxForm", DialogResult.No);
+                answer.Start();
+                form = new GSatMicroToolkitMainForm();
+                var options = (ShellLineOptions)FormatterServices.GetUninitializedObject(typeof(ShellLineOptions));
+                typeof(CommandLineOptions).GetConstructor(new[] { typeof(string[]) }).Invoke(options, new object[] { args.Length == 0 ? null : args });
+                form.GetType().GetField("_shellCommandLineOptions", All).SetValue(form, options);
+            }
+            form.Show();
+            Pump();
+            return form;
+        }
+
+        /// <summary>Gives the result to every open form whose type has that name (modal dialogs).</summary>
+        public static void AnswerDialogs(string typeName, DialogResult result)
+        {
+            foreach (var open in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == typeName).ToList())
+                open.DialogResult = result;
+        }
+
+        public static void Pump(int ms = 50)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            do Application.DoEvents(); while (DateTime.Now < end);
+        }
+
+        /// <summary>Pumps the message loop until the condition holds or the time runs out.</summary>
+        public static bool WaitUntil(Func<bool> condition, int ms = 5000)
+        {
+            var end = DateTime.Now.AddMilliseconds(ms);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Pump(20);
+            }
+            return true;
+        }
+
+        public static T Get<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, All).GetValue(target);
+        }
+
+        public static object Call(object target, string name, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(name, All).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+}
