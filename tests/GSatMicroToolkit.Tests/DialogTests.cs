@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace GSatMicroToolkit.Tests
+{
+    /// <summary>About, Help contents, printing the shell text and the map link.</summary>
+    public class DialogTests
+    {
+        [Fact]
+        public void AboutShowsTheTitle()
+        {
+            using (var form = Ui.NewForm())
+            {
+                string shown = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var about = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AboutForm");
+                    if (about == null)
+                        return;
+                    timer.Stop();
+                    shown = string.Join("|", about.Controls.Cast<Control>().Select(c => c.Text));
+                    about.Close();
+                };
+                timer.Start();
+                Ui.Get<ToolStripMenuItem>(form, "aboutToolStripMenuItem").PerformClick();
+                timer.Dispose();
+                Assert.Contains("GSatMicro Toolkit|Version ", shown);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void HelpContentsShowsTheShippedPage()
+        {
+            // Mono's Help.ShowHelp starts the program named by MONO_HELP_VIEWER with the page.
+            string folder = Path.Combine(Path.GetTempPath(), "helptest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string viewer = Path.Combine(folder, "viewer.sh"), shownFile = Path.Combine(folder, "shown.txt");
+            File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + shownFile + "\n");
+            Process.Start("chmod", "+x " + viewer).WaitForExit();
+            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+            try
+            {
+                using (var form = Ui.NewForm())
+                {
+                    Ui.Get<ToolStripMenuItem>(form, "contentsToolStripMenuItem").PerformClick();
+                    Assert.True(Ui.WaitUntil(() => File.Exists(shownFile) && File.ReadAllText(shownFile).Length > 0));
+                    string page = File.ReadAllText(shownFile).Trim();
+                    Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GSatMicroToolkitHelp.html"), page);
+                    Assert.Contains("<h2>Tabs</h2>", File.ReadAllText(page));
+                    form.Close();
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", null);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void PrintingTwoPagesOfShellTextGivesTwoDifferentPages()
+        {
+            using (var form = Ui.NewForm())
+            {
+                Ui.Get<RichTextBox>(form, "logRichTextBox").Text = string.Join("\n", Enumerable.Range(1, 90).Select(i => "line " + i));
+                // Mono's PrintDocument.Print needs an installed printer, so the pages of one job
+                // are driven as it drives them: Letter paper, one-inch margins, until no more pages
+                // (at most five).
+                var document = new PrintDocument();
+                var pages = new List<byte[]>();
+                bool morePages = true;
+                while (morePages && pages.Count < 5)
+                {
+                    using (var page = new Bitmap(850, 1100))
+                    using (var graphics = Graphics.FromImage(page))
+                    using (var png = new MemoryStream())
+                    {
+                        graphics.Clear(Color.White);
+                        var e = new PrintPageEventArgs(graphics, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
+                        Ui.Call(form, "PrintPage", document, e);
+                        morePages = e.HasMorePages;
+                        page.Save(png, ImageFormat.Png);
+                        pages.Add(png.ToArray());
+                    }
+                }
+                Assert.Equal(2, pages.Count);
+                Assert.NotEqual(pages[0], pages[1]);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void MapAddressHoldsThePositionWithDotDecimals()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var form = Ui.NewForm())
+                {
+                    Assert.Equal("http://maps.google.com/?t=h&q=47.50000,-8.25000", Ui.Call(form, "OpenGoogleMapsUrl", 47.5, -8.25));
+                    form.Close();
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+    }
+}
