@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
-using GSatMicroLibrary;
 using JCS;
 using PresentationControls;
 
@@ -142,9 +141,9 @@ namespace WELLANO.GSatMicroToolkit
            // Without a valid fix, nothing is updated, so the map keeps its last known position.
            if (!this._micro.FixValid)
              return;
-           this.UpdateAltitude(this._micro.AltitudeMeters);
-           this.UpdateHeading(this._micro.HeadingDegrees);
-           this.UpdateSpeed(this._micro.SpeedKnots);
+           UpdateAltitude(this._micro.AltitudeMeters);
+           UpdateHeading(this._micro.HeadingDegrees);
+           UpdateSpeed(this._micro.SpeedKnots / SpdMsToKnots);
            this.GpsDate = this._micro.Date;
            this.GSatMicroLatitude = this._micro.Latitude;
            this.GSatMicroLongitude = this._micro.Longitude;
@@ -575,6 +574,16 @@ namespace WELLANO.GSatMicroToolkit
        this.ControlsToolTip.SetToolTip((Control) sender, str);
      }
 
+     /// <summary>
+     /// Reads the parameter's "min,max" entry of GSatMicroCmdsRanges.
+     /// </summary>
+     private void getParamsDefailt(int index, ref int minimum, ref int maximum)
+     {
+       string[] range = GSatMicroToolkitMainForm.GSatMicroCmdsRanges[index].Split(',');
+       minimum = int.Parse(range[0]);
+       maximum = int.Parse(range[1]);
+     }
+
      private void selectAllParamsButton_Click(object sender, EventArgs e)
      {
        this.selectAllParamsButton.Enabled = false;
@@ -592,7 +601,7 @@ namespace WELLANO.GSatMicroToolkit
            string key = GSatMicroToolkitMainForm.GSatMicroCmdsDescription.FirstOrDefault<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (x => x.Value == GSatMicroToolkitMainForm.GSatMicroCmds.FirstOrDefault<KeyValuePair<string, int>>((Func<KeyValuePair<string, int>, bool>) (y => y.Value == currControlIdx)).Key)).Key;
            // The label control's runtime type name selects which editor is enabled. A type not
            // listed only resets the LED image.
-           string name = this.GetControlByName("Param" + currControlIdx.ToString() + "Label").GetType().ToString();
+           string name = GetControlByName("Param" + currControlIdx.ToString() + "Label").GetType().ToString();
            switch (name)
            {
              case "System.Windows.Forms.TextBox":
@@ -681,13 +690,10 @@ namespace WELLANO.GSatMicroToolkit
          for (int index = 1; index <= GSatMicroToolkitMainForm.GSatMicroCmds.Count; ++index)
          {
            CheckBox checkBox = GSatMicroToolkitMainForm.staticForm.Controls.Find("Param" + index.ToString() + "CheckBox", true).FirstOrDefault<Control>() as CheckBox;
-           bool wasChecked = checkBox.Checked;
            if (checkBox.Checked)
            {
-             // Colour and image are changed while the checkbox is still checked, then the checkbox
-             // is cleared. Both helpers receive the state as it was before the change.
-             this.ChangeParameterLabelBackColorSaveOld(wasChecked, index);
-             this.ChangeParameterImage(wasChecked, index);
+             // Clearing the checkbox runs ParamCheckBoxCheckedChanged, which restores the old
+             // value, locks the editor and clears the image.
              checkBox.Checked = false;
            }
          }
@@ -697,6 +703,46 @@ namespace WELLANO.GSatMicroToolkit
          this.ConfigStatusLabel.Text = ex.Message.ToString();
          if (pictureBox != null)
            pictureBox.Image = (Image) null;
+       }
+     }
+
+     /// <summary>
+     /// Puts the default value into the editor of each ticked parameter, each editor type set the
+     /// way PopulateControls sets it.
+     /// </summary>
+     private void setDefaultParamsButton_Click(object sender, EventArgs e)
+     {
+       for (int index = 1; index <= GSatMicroToolkitMainForm.GSatMicroCmds.Count; ++index)
+       {
+         CheckBox checkBox = GSatMicroToolkitMainForm.staticForm.Controls.Find("Param" + index.ToString() + "CheckBox", true).FirstOrDefault<Control>() as CheckBox;
+         if (!checkBox.Checked)
+           continue;
+         Control control = GetControlByName("Param" + index.ToString() + "Label");
+         string value = GSatMicroToolkitMainForm.GSatMicroCmdsDefaults[index];
+         switch (control.GetType().ToString())
+         {
+           case "System.Windows.Forms.TextBox":
+             control.Text = value;
+             break;
+           case "System.Windows.Forms.NumericUpDown":
+             ((NumericUpDown) control).Value = int.Parse(value);
+             break;
+           case "System.Windows.Forms.ComboBox":
+             ((ComboBox) control).SelectedIndex = int.Parse(value);
+             break;
+           case "PresentationControls.CheckBoxComboBox":
+             CheckBoxComboBox checkBoxComboBox = (CheckBoxComboBox) control;
+             var states = GSatMicro.GetLEDStatesFromBitMask(int.Parse(value));
+             checkBoxComboBox.CheckBoxItems[0].Checked = states.GPS;
+             checkBoxComboBox.CheckBoxItems[1].Checked = states.Message;
+             checkBoxComboBox.CheckBoxItems[2].Checked = states.Power;
+             checkBoxComboBox.CheckBoxItems[3].Checked = states.Satellite;
+             checkBoxComboBox.CheckBoxItems[4].Checked = states.Alarm;
+             break;
+           case "JCS.ToggleSwitch":
+             ((ToggleSwitch) control).Checked = value == "1";
+             break;
+         }
        }
      }
    }

@@ -77,6 +77,12 @@ namespace WELLANO.GSatMicroToolkit
             return angle - (Math.Floor(angle / 360.0) * 360.0);
         }
 
+        private double AdjustRange(double angle)
+        {
+            // Wraps an angle in radians into [0, 2π), negatives too.
+            return angle - (Math.Floor(angle / (2 * Math.PI)) * 2 * Math.PI);
+        }
+
         private double JulianDate(DateTime time)
         {
             var num1 = time.Month;

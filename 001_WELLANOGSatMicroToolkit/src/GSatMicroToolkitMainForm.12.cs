@@ -9,11 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using InTheHand.Net;
 using InTheHand.Net.Sockets;
-using WELLANO.ComPortUtils;
-using WELLANO.EditMicroLibrary;
 using WELLANO.GSatMircoTraceParser;
-using WELLANO.WELLANO_IoT_Gateway.GSatMicro;
-using InTheHand.Net.Bluetooth;
 
 namespace WELLANO.GSatMicroToolkit
 {
@@ -44,6 +40,7 @@ namespace WELLANO.GSatMicroToolkit
             {"EP", "Encode_Possition"},
             {"SHK", "SET_HEX_KEY"},
             {"E", "Error"},
+            {"N", "Notification"},
             {"LT", "Linetype"},
             {"SM", "SM"},
             {"D", "Drift"},
@@ -264,18 +261,13 @@ namespace WELLANO.GSatMicroToolkit
                 return;
             }
 
-            // The device's per-constellation lists are cleared before the scans. The "not already
-            // listed" checks below are therefore always true here, and every visible predicted
-            // satellite is drawn.
-            _micro.gpsSatelliteList.Clear();
+            // The device's per-constellation lists are only read here, never cleared, as the live
+            // plot draws from them. The "not already listed" checks below leave out predicted
+            // satellites the device already reports.
             GpsSatelliteList gpsList = _micro.gpsSatelliteList;
-            _micro.glonassSatelliteList.Clear();
             GlonassSatelliteList glonassList = _micro.glonassSatelliteList;
-            _micro.galileoSatelliteList.Clear();
             GalileoSatelliteList galileoList = _micro.galileoSatelliteList;
-            _micro.sbasSatelliteList.Clear();
             SbasSatelliteList sbasList = _micro.sbasSatelliteList;
-            _micro.iridiumSatelliteList.Clear();
             IridiumSatelliteList iridiumList = _micro.iridiumSatelliteList;
 
             if (ShowSimulatedGPSSatsCB.Checked)
@@ -401,7 +393,7 @@ namespace WELLANO.GSatMicroToolkit
                 return;
             }
 
-            // This list is not cleared here, unlike in the simulated plot. Iridium IDs the device
+            // This list is not cleared here, as in the simulated plot. Iridium IDs the device
             // already reports are left out of the predicted overlay drawn below.
             IridiumSatelliteList iridiumList = _micro.iridiumSatelliteList;
 

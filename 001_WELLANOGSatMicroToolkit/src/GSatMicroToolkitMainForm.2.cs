@@ -20,7 +20,6 @@ using System.Windows.Forms.PropertyGridInternal;
 using WELLANO.Shared;
 using WELLANO.Ephemeris;
 using WELLANO.GSatMicroLibrary;
-using WELLANO.MessageCommands;
 using WELLANO.GSatMircoTraceParser;
 using WELLANO.GSatMicroToolkit.Properties;
 
@@ -783,18 +782,18 @@ namespace WELLANO.GSatMicroToolkit
 
         /// <summary>
         /// Ensures the next output starts on a fresh line by appending '\r' when the visible text
-        /// does not already end with one.
+        /// does not already end with a line break (drawn as '\n').
         /// </summary>
         private void AppendText()
         {
             // Make sure there is a newline.
-            if (logRichTextBox.TextLength > 0 && !logRichTextBox.Text.EndsWith("\r"))
+            if (logRichTextBox.TextLength > 0 && !logRichTextBox.Text.EndsWith("\n"))
             {
                 AppendText("\r");
             }
             // Tab index 3 is checked against the flash output box; this also goes through
             // AppendText(string), so it appends to the same log as above.
-            if (MainTabControl.SelectedIndex == 3 && firmwareFlashOutputRTB.TextLength > 0 && !firmwareFlashOutputRTB.Text.EndsWith("\r"))
+            if (MainTabControl.SelectedIndex == 3 && firmwareFlashOutputRTB.TextLength > 0 && !firmwareFlashOutputRTB.Text.EndsWith("\n"))
             {
                 AppendText("\r");
             }
@@ -957,8 +956,7 @@ namespace WELLANO.GSatMicroToolkit
         }
 
         /// <summary>
-        /// Port settings come from Settings and must be applied before Open. ReceivedBytesThreshold
-        /// = 1 raises DataReceived for every byte so console echo is not delayed.
+        /// Port settings come from Settings and must be applied before Open.
         /// </summary>
         void OpenSerialPort()
         {
@@ -969,8 +967,6 @@ namespace WELLANO.GSatMicroToolkit
             _serialPort.StopBits = StopBits.One;
             _serialPort.DataBits = 8;
             _serialPort.BaudRate = Settings.Default.Baud;
-
-            _serialPort.ReceivedBytesThreshold = 1;
 
             _serialPort.Open();
             EnableMenuItems();

@@ -337,7 +337,8 @@ namespace WELLANO.GSatMicroToolkit
                 HideSelection(false);
                 // The appended text takes the font and colours of the caret selection set just
                 // above, which is how VT-100 attributes reach the screen.
-                logRichTextBox.AppendText(text);
+                // The box starts a new line at \n only, so the CR-only lines are drawn with \n.
+                logRichTextBox.AppendText(text.Replace("\r", "\n"));
 
                 // limit size
                 int lineCount = logRichTextBox.GetLineFromCharIndex(int.MaxValue);
@@ -433,7 +434,7 @@ namespace WELLANO.GSatMicroToolkit
 
                 // https://stackoverflow.com/questions/2106706/how-to-disable-text-highlighting-when-richtextbox-loses-focus
                 HideSelection(false);
-                firmwareFlashOutputRTB.AppendText(text);
+                firmwareFlashOutputRTB.AppendText(text.Replace("\r", "\n"));
 
                 // limit size
                 int lineCount = firmwareFlashOutputRTB.GetLineFromCharIndex(int.MaxValue);
@@ -985,6 +986,7 @@ namespace WELLANO.GSatMicroToolkit
                     Properties.Settings.Default.BLEConnection = true;
                     currentBLEDevice = connectDialog.CurrentDevice;
                     CurrentGuid = connectDialog.CurrentGuid;
+                    bleService = new BLEService(currentBLEDevice, CurrentGuid);
                     serialConnected = ConnectSerial(true);
                 }
             }

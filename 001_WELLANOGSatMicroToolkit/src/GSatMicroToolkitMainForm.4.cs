@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Windows.Forms;
 
-using ToggleSwitch;
 
 using WELLANO.GSatMircoTraceParser;
-using WELLANO.Logs;
-using WELLANO.GSatMicro;
 using WELLANO.GSatMicroToolkit.Properties;
-using WELLANO.GpsUtils;
-using Ephemeris;
 
 namespace WELLANO.GSatMicroToolkit
 {

@@ -789,9 +789,9 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("err")))
                     {
-                        // This looks up the description with the message's subclass, which is null
-                        // in this branch.
-                        row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
+                        // The subclass is null in this branch, so the row is described as an error,
+                        // as in subclass "E".
+                        row[(dgv_row + 1)] = TraceSubclassesDescriptions["E"];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelErrorLabel.Text = source.Fields[idx].Value.ToString();

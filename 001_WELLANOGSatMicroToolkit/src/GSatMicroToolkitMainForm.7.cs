@@ -6,16 +6,13 @@ using System.ComponentModel;
 using PresentationControls;
 
 using InTheHand.Net.Sockets;
-using InTheHand.Net.Bluetooth;
 using System.Net.Sockets;
 
 using WELLANO.GSatMicroLibrary;
 using WELLANO.Shared;
-using WELLANO.BluetoothPanel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Resources;
-using Ephemeris;
 using CommandLine;
 using CommandLine.Text;
 using System.Drawing;
@@ -32,29 +29,16 @@ namespace WELLANO.GSatMicroToolkit
         /// The static handlers reach the form's controls only through this field, so it must be
         /// assigned before any trace is processed.
         /// </summary>
-        private static GSatMicroToolkitMainForm staticForm;
 
         /// <summary>
         /// Holds one row per unlocked parameter, keyed by the "idx" column, with the value shown
         /// before editing began. For the LED mask control, the value is kept in "mask" as well.
         /// Lookups go by "idx" and not by row position.
         /// </summary>
-        private DataTable paramsDatatable;
 
-        private TableLayoutPanel tableLayoutPanel10;
-        protected internal DataGridView ConfigInfoDGV;
-        private Button readParamsButton;
-        private Button writeParamsButton;
-        protected internal DataGridView CacheInfoDGV;
-        private Button setDefaultParamsButton;
-        private ListView MTMessagesLV;
 
-        private static List<string> reportFormatsList;
 
         /* Contient les sous-classe de trace. */
-        static Dictionary<string, string> TraceSubclassesDescriptions;
-        static Dictionary<string, int> GSatMicroCmds;
-        static Dictionary<string, string> GSatMicroCmdsDescription;
         #endregion
 
         #region Processing traces in dataview
@@ -597,9 +581,9 @@ namespace WELLANO.GSatMicroToolkit
                         case ("System.Windows.Forms.NumericUpDown"):
                             {
                                 var control = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as NumericUpDown;
-                                // The reported value must parse as an int within the control's
-                                // current Minimum and Maximum.
-                                control.Value = int.Parse(source.Fields[k].Value.ToString());
+                                // A locked control has Minimum and Maximum pinned to its value, so
+                                // the reported value is pinned the same way.
+                                control.Minimum = control.Maximum = int.Parse(source.Fields[k].Value.ToString());
                                 break;
                             }
                         case ("System.Windows.Forms.ComboBox"):

@@ -15,11 +15,8 @@ namespace WELLANO.GSatMicroToolkit
 
     using System.Threading.Tasks;
     using System.Net.Http;
-    using Newtonsoft.Json;
     using System.Management;
-    using Ephemeris;
 
-    using GSatMircoParser;
     using WELLANO.GSatMircoTraceParser;
 
     public partial class GSatMicroToolkitMainForm
@@ -239,7 +236,6 @@ namespace WELLANO.GSatMicroToolkit
 
                     //Check checkbox
                     currControlCheckbox.Checked = true;
-                    ChangeParameterLabelBackColorSaveOld(true, currControlIdx);
 
                     Type objType = GetControlByName("Param" + currControlIdx + "Label").GetType();
 

@@ -16,14 +16,9 @@ namespace WELLANO.GSatMicroToolkit
     using System.Linq;
     using System.Threading;
     using System.Windows.Forms;
-    using WELLANO.GSatMicro;
-    using WELLANO.GSatMicro.Ephemeris;
-    using WELLANO.GSatMicro.GSatMicroConfigurations;
     using WELLANO.Shared;
-    using WELLANO.Shared.Serial;
 
     using WELLANO.GSatMicroToolkit.Properties;
-    using WELLANO.GSatMicro.GSatMicroDevice;
     #endregion
 
     // ******************************************************************************
@@ -304,19 +299,22 @@ namespace WELLANO.GSatMicroToolkit
             }
         }
 
+        // The readers are made at the first page of a print job and kept for its next pages, so
+        // each page goes on where the previous one stopped; the last page clears them.
+        private StringReader streamToPrint, fw_streamToPrint;
+
         private void PrintPage(object o, PrintPageEventArgs e)
         {
             if (o != null)
             {
-                StringReader streamToPrint;
                 // print selected only, or whole text
                 if (this.logRichTextBox.SelectedText.Length > 1)
                 {
-                    streamToPrint = new StringReader(this.logRichTextBox.SelectedText);
+                    streamToPrint = streamToPrint ?? new StringReader(this.logRichTextBox.SelectedText);
                 }
                 else
                 {
-                    streamToPrint = new StringReader(this.logRichTextBox.Text);
+                    streamToPrint = streamToPrint ?? new StringReader(this.logRichTextBox.Text);
                 }
                 float linesPerPage = 0;
                 float yPos = 0;
@@ -352,12 +350,11 @@ namespace WELLANO.GSatMicroToolkit
             // the log text, and its HasMorePages result replaces the log's.
             if (this.MainTabControl.SelectedIndex == 3)
             {
-                StringReader fw_streamToPrint;
                 // print selected only, or whole text
                 if (this.firmwareFlashOutputRTB.SelectedText.Length > 1)
-                    fw_streamToPrint = new StringReader(this.firmwareFlashOutputRTB.SelectedText);
+                    fw_streamToPrint = fw_streamToPrint ?? new StringReader(this.firmwareFlashOutputRTB.SelectedText);
                 else
-                    fw_streamToPrint = new StringReader(this.firmwareFlashOutputRTB.Text);
+                    fw_streamToPrint = fw_streamToPrint ?? new StringReader(this.firmwareFlashOutputRTB.Text);
 
                 float fw_linesPerPage = 0;
                 float fw_yPos = 0;
@@ -390,6 +387,10 @@ namespace WELLANO.GSatMicroToolkit
                     e.HasMorePages = false;
                 }
                 fw_myBrush.Dispose();
+            }
+            if (!e.HasMorePages)
+            {
+                streamToPrint = fw_streamToPrint = null;
             }
         }
 
@@ -497,13 +498,13 @@ namespace WELLANO.GSatMicroToolkit
 
         private void selectAllToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            this.logRichTextBox.SelectAll();
+            this.logRichTextBox.Select(0, this.logRichTextBox.TextLength);
         }
 
         private void deleteAllToolStripMenuItem_Click(object sender, EventArgs e)
         {
             this.logRichTextBox.Focus();
-            this.logRichTextBox.SelectAll();
+            this.logRichTextBox.Select(0, this.logRichTextBox.TextLength);
             // The box is briefly made writable because setting SelectedText does nothing on a
             // read-only RichTextBox.
             this.logRichTextBox.ReadOnly = false;
@@ -791,6 +792,20 @@ namespace WELLANO.GSatMicroToolkit
             this.RequestPicturesUpdate();
         }
 
+        private void SimulatedSatsPictureBox_Paint(object sender, PaintEventArgs e)
+        {
+            if (this._updateSimulatedSatsPicture)
+            {
+                this._updateSimulatedSatsPicture = false;
+                this.SimulatedMapsPicturePaint();
+            }
+        }
+
+        private void SimulatedSatsPictureBox_SizeChanged(object sender, EventArgs e)
+        {
+            this.RequestSimulatedPicturesUpdate();
+        }
+
         private void RequestPicturesUpdate()
         {
             // Sets the flag before refreshing so the Paint handler knows a redraw is needed.
@@ -860,7 +875,7 @@ namespace WELLANO.GSatMicroToolkit
             // draw base map
             this.DrawSimulatedMap(simulatedSatGraphics, height, width, width);
 
-            await this.DrawSimulatedIcons(simulatedSatGraphics, height);
+            await this.DrawSimulatedSatellitesAsync(simulatedSatGraphics, height);
 
             this.SimulatedSatsPictureBox.Image = this._simulatedSatsBitmap;
         }
@@ -888,7 +903,7 @@ namespace WELLANO.GSatMicroToolkit
 
             // The image is assigned only after the icons finish, so the picture box shows the
             // completed bitmap.
-            await this.DrawIcons(satGraphics, height);
+            await this.DrawSatellitesAsync(satGraphics, height);
 
             this.GNSSSatsPictureBox.Image = this._gnssBitmap;
         }
@@ -960,6 +975,59 @@ namespace WELLANO.GSatMicroToolkit
             for (int i = 0; i <= 7; i++)
                 gnssGraphics.DrawLine(_scopePen, PolarToXY(diameter / 2, i * module), PolarToXY(diameter / 2, (i + 8) * module));
 
+        }
+
+        private void DrawSimulatedMap(Graphics simulatedGraphics, int diameter, int height, int width)
+        {
+            simulatedGraphics.SmoothingMode = SmoothingMode.AntiAlias;
+            simulatedGraphics.Clear(SystemColors.Control);
+
+            // draw base map, as DrawMap does for the live plot
+            if ((this._simulatedMapBitmap == null) && (this._newSimulatedMapBitmap == null))
+            {
+                simulatedGraphics.FillEllipse(new SolidBrush(Color.FromArgb(255, Color.CornflowerBlue)), -width / 2, -height / 2, diameter, diameter);
+            }
+            else
+            {
+                if (Monitor.TryEnter(_simulatedMapUpdateLock))
+                {
+                    try
+                    {
+                        if (_newSimulatedMapBitmap != null)
+                        {
+                            if (this._simulatedMapBitmap != null)
+                            {
+                                this._simulatedMapBitmap.Dispose();
+                            }
+                            this._simulatedMapBitmap = this._newSimulatedMapBitmap;
+                            this._newSimulatedMapBitmap = null;
+                        }
+                    }
+                    finally
+                    {
+                        Monitor.Exit(_simulatedMapUpdateLock);
+                    }
+                }
+
+                if (this._simulatedMapBitmap != null)
+                {
+                    simulatedGraphics.DrawImage(this._simulatedMapBitmap, -width / 2, -height / 2, diameter, diameter);
+                }
+                if (this._simulatedDayNightBitmap != null)
+                {
+                    simulatedGraphics.DrawImage(this._simulatedDayNightBitmap, -width / 2, -height / 2, diameter, diameter);
+                }
+            }
+
+            for (int i = 1; i <= 5; i++)
+            {
+                int size = diameter * i / 6;
+                simulatedGraphics.DrawEllipse(_scopePen, -size / 2, -size / 2, size, size);
+            }
+
+            double module = Math.PI / 8;
+            for (int i = 0; i <= 7; i++)
+                simulatedGraphics.DrawLine(_scopePen, PolarToXY(diameter / 2, i * module), PolarToXY(diameter / 2, (i + 8) * module));
         }
         private Point PolarToXY(double radius, double angle)
         {

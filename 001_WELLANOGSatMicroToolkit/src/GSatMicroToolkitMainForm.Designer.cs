@@ -116,7 +116,7 @@ namespace WELLANO.GSatMicroToolkit
             DGVClear.Items.Add(clearToolStripMenuItem = Item("Clear"));
 
             helpProvider = new HelpProvider();
-            helpProvider.HelpNamespace = Path.Combine(Application.StartupPath, "GSatMicroToolkitHelp.html");
+            helpProvider.HelpNamespace = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GSatMicroToolkitHelp.html");
 
             // Main tabs: the code switches on these names and on index 3 (firmware loader)
             MainTabControl = new TabControl { Dock = DockStyle.Fill };
