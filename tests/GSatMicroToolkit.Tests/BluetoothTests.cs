@@ -32,19 +32,16 @@ namespace GSatMicroToolkit.Tests
             Settings.Default.BLEConnection = false;
         }
 
-        /// <summary>Acts on the Bluetooth dialog once the menu item has opened it.</summary>
-        static void WhenDialogOpens(Action<BLEConnectDialog> act)
+        /// <summary>Opens the Bluetooth dialog from the menu and acts on it once it shows.</summary>
+        static void ConnectBluetooth(GSatMicroToolkitMainForm form, Action<BLEConnectDialog> act)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            ModalDialog.Handle(dialog =>
             {
-                var dialog = Application.OpenForms.OfType<BLEConnectDialog>().FirstOrDefault();
-                if (dialog == null || !dialog.Visible)
-                    return;
-                timer.Dispose();
-                act(dialog);
-            };
-            timer.Start();
+                if (!(dialog is BLEConnectDialog) || !dialog.Visible)
+                    return false;
+                act((BLEConnectDialog)dialog);
+                return true;
+            }, () => Ui.Get<ToolStripMenuItem>(form, "bluetoothToolStripMenuItem").PerformClick());
         }
 
         [Fact]
@@ -54,12 +51,11 @@ namespace GSatMicroToolkit.Tests
             using (var form = Ui.NewForm())
             {
                 Settings.Default.Port = pty.PortPath;
-                WhenDialogOpens(dialog =>
+                ConnectBluetooth(form, dialog =>
                 {
                     Ui.Get<ListBox>(dialog, "deviceListBox").SelectedIndex = 0;
                     Ui.Get<Button>(dialog, "okBtn").PerformClick();
                 });
-                Ui.Get<ToolStripMenuItem>(form, "bluetoothToolStripMenuItem").PerformClick();
                 // The window system activates the window again when the dialog closes.
                 Ui.Call(form, "OnActivated", EventArgs.Empty);
                 Assert.Equal("GSatMicro - GSatMicro Toolkit", form.Text);
@@ -90,8 +86,7 @@ namespace GSatMicroToolkit.Tests
             using (var form = Ui.NewForm())
             {
                 string title = form.Text;
-                WhenDialogOpens(dialog => Ui.Get<Button>(dialog, button).PerformClick());
-                Ui.Get<ToolStripMenuItem>(form, "bluetoothToolStripMenuItem").PerformClick();
+                ConnectBluetooth(form, dialog => Ui.Get<Button>(dialog, button).PerformClick());
                 Assert.False(Settings.Default.BLEConnection);
                 Assert.Null(Ui.Get<object>(form, "bleService"));
                 Assert.Null(Ui.Get<object>(form, "_serialPort"));

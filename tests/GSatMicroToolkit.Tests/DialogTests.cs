@@ -22,19 +22,14 @@ namespace GSatMicroToolkit.Tests
             using (var form = Ui.NewForm())
             {
                 string shown = null;
-                var timer = new System.Windows.Forms.Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
+                ModalDialog.Handle(about =>
                 {
-                    var about = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AboutForm");
-                    if (about == null)
-                        return;
-                    timer.Stop();
+                    if (about.GetType().Name != "AboutForm")
+                        return false;
                     shown = string.Join("|", about.Controls.Cast<Control>().Select(c => c.Text));
                     about.Close();
-                };
-                timer.Start();
-                Ui.Get<ToolStripMenuItem>(form, "aboutToolStripMenuItem").PerformClick();
-                timer.Dispose();
+                    return true;
+                }, () => Ui.Get<ToolStripMenuItem>(form, "aboutToolStripMenuItem").PerformClick());
                 Assert.Contains("GSatMicro Toolkit|Version ", shown);
                 form.Close();
             }

@@ -13,50 +13,6 @@ using Xunit;
 
 namespace GSatMicroToolkit.Tests
 {
-    /// <summary>
-    /// Answers modal dialogs the way a person would while an action runs: a timer finds the open
-    /// modal form and hands it to a handler that fills it in and closes it.
-    /// </summary>
-    static class ModalDialog
-    {
-        public static void Handle(Func<Form, bool> handler, Action action)
-        {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                    if (form.Modal && handler(form))
-                        return;
-            };
-            timer.Start();
-            try
-            {
-                action();
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-        }
-
-        /// <summary>Answers a MessageBox with the result and returns its text (null if none came).</summary>
-        public static string AnswerMessageBox(DialogResult result, Action action)
-        {
-            string text = null;
-            Handle(form =>
-            {
-                // Mono's MessageBox form keeps its text in this field.
-                var field = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field == null)
-                    return false;
-                text = (string)field.GetValue(form);
-                form.DialogResult = result;
-                return true;
-            }, action);
-            return text;
-        }
-    }
-
     public class SerialTests
     {
         static void Connect(GSatMicroToolkitMainForm form, Pty pty)

@@ -104,20 +104,15 @@ namespace GSatMicroToolkit.Tests
                 Assert.Equal("pos 46", Ui.Get<ListView>(form, "MOMessagesLV").Items[0].SubItems[2].Text);
 
                 string shown = null;
-                var timer = new Timer { Interval = 100 };
-                timer.Tick += (s, e) =>
+                log.Items[0].Selected = true;
+                ModalDialog.Handle(dialog =>
                 {
-                    var dialog = Application.OpenForms.OfType<MessageContentForm>().FirstOrDefault();
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
+                    if (!(dialog is MessageContentForm))
+                        return false;
                     shown = dialog.Controls.OfType<TextBox>().Single().Text;
                     dialog.Close();
-                };
-                log.Items[0].Selected = true;
-                timer.Start();
-                Ui.Call(form, "MessagesLV_DoubleClick", log, EventArgs.Empty);
-                timer.Dispose();
+                    return true;
+                }, () => Ui.Call(form, "MessagesLV_DoubleClick", log, EventArgs.Empty));
                 Assert.Equal("Hello, base", shown);
                 form.Close();
             }

@@ -24,26 +24,17 @@ namespace GSatMicroToolkit.Tests
         /// </summary>
         public static GSatMicroToolkitMainForm NewForm(params string[] args)
         {
-            GSatMicroToolkitMainForm form;
-            using (var answer = new Timer { Interval = 50 })
+            GSatMicroToolkitMainForm form = null;
+            ModalDialog.AnswerMessageBox(DialogResult.No, () =>
             {
-                answer.Tick += (s, e) => AnswerDialogs("MessageBoxForm", DialogResult.No);
-                answer.Start();
                 form = new GSatMicroToolkitMainForm();
                 var options = (ShellLineOptions)FormatterServices.GetUninitializedObject(typeof(ShellLineOptions));
                 typeof(CommandLineOptions).GetConstructor(new[] { typeof(string[]) }).Invoke(options, new object[] { args.Length == 0 ? null : args });
                 form.GetType().GetField("_shellCommandLineOptions", All).SetValue(form, options);
-            }
+            });
             form.Show();
             Pump();
             return form;
-        }
-
-        /// <summary>Gives the result to every open form whose type has that name (modal dialogs).</summary>
-        public static void AnswerDialogs(string typeName, DialogResult result)
-        {
-            foreach (var open in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == typeName).ToList())
-                open.DialogResult = result;
         }
 
         public static void Pump(int ms = 50)
@@ -80,6 +71,50 @@ namespace GSatMicroToolkit.Tests
             {
                 throw e.InnerException;
             }
+        }
+    }
+
+    /// <summary>
+    /// Answers modal dialogs the way a person would while an action runs: a timer finds the open
+    /// modal form and hands it to a handler that fills it in and closes it.
+    /// </summary>
+    static class ModalDialog
+    {
+        public static void Handle(Func<Form, bool> handler, Action action)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    if (form.Modal && handler(form))
+                        return;
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        /// <summary>Answers a MessageBox with the result and returns its text (null if none came).</summary>
+        public static string AnswerMessageBox(DialogResult result, Action action)
+        {
+            string text = null;
+            Handle(form =>
+            {
+                // Mono's MessageBox form keeps its text in this field.
+                var field = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field == null)
+                    return false;
+                text = (string)field.GetValue(form);
+                form.DialogResult = result;
+                return true;
+            }, action);
+            return text;
         }
     }
 }
