@@ -242,6 +242,9 @@ namespace WELLANO.GSatMicroToolkit
                 label35 = new Label(), moMSNLabel = new Label(), label37 = new Label(), mtMSNLabel = new Label(),
                 null, null, label38 = new Label(), mtLengthLabel = new Label(),
                 null, null, label39 = new Label(), mtQueuedLabel = new Label());
+            // Value columns share the tab's width, so a long status wraps instead of pushing the right column out
+            foreach (SizeType sizeType in new[] { SizeType.AutoSize, SizeType.Percent, SizeType.AutoSize, SizeType.Percent })
+                tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(sizeType, 50));
             IridiumEventsTabPage.Controls.Add(IridiumInfoDGV = new DataGridView());
 
             // Device data tabs
