@@ -22,6 +22,7 @@ namespace WELLANO.GSatMicroToolkit
         /// <summary>
         /// Constant list of trace subclasses description
         /// </summary>
+        /* Contient les sous-classe de trace. */
         private static Dictionary<string, string> TraceSubclassesDescriptions = new Dictionary<string, string>()
         {
             {"T", "Text"},

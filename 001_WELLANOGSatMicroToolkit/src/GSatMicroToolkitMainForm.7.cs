@@ -25,20 +25,6 @@ namespace WELLANO.GSatMicroToolkit
     public partial class GSatMicroToolkitMainForm : Form
     {
         #region Public variables
-        /// <summary>
-        /// The static handlers reach the form's controls only through this field, so it must be
-        /// assigned before any trace is processed.
-        /// </summary>
-
-        /// <summary>
-        /// Holds one row per unlocked parameter, keyed by the "idx" column, with the value shown
-        /// before editing began. For the LED mask control, the value is kept in "mask" as well.
-        /// Lookups go by "idx" and not by row position.
-        /// </summary>
-
-
-
-        /* Contient les sous-classe de trace. */
         #endregion
 
         #region Processing traces in dataview

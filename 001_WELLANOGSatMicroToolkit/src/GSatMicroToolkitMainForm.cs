@@ -26,6 +26,10 @@ namespace WELLANO.GSatMicroToolkit
         private const string APP_TITLE = "GSatMicro Toolkit";
 
         // Static Reference to Form
+        /// <summary>
+        /// The static handlers reach the form's controls only through this field, so it must be
+        /// assigned before any trace is processed.
+        /// </summary>
         private static GSatMicroToolkitMainForm staticForm = null;
 
         // Fonts
@@ -130,6 +134,11 @@ namespace WELLANO.GSatMicroToolkit
         private bool GSatMicroUSBConnected = false;
         #endregion
 
+        /// <summary>
+        /// Holds one row per unlocked parameter, keyed by the "idx" column, with the value shown
+        /// before editing began. For the LED mask control, the value is kept in "mask" as well.
+        /// Lookups go by "idx" and not by row position.
+        /// </summary>
         private DataTable paramsDatatable;
 
         // USB VID and PID constants for GSatMicro
