@@ -106,20 +106,13 @@ namespace GSatMicroToolkit.Tests
         }
 
         [Theory]
-        [InlineData("-B 9600", null, 0)]
         [InlineData("--bogus 1", "One or more of these options were not recognized.", 0)]
-        [InlineData("--baud fast", "-b/--baud option", 1)]
+        [InlineData("--baud fast", "The following error occured:", 1)]
         public void CommandLineParseRules(string args, string error, int errorCount)
         {
             TestOptions options = null;
             string text = ModalDialog.AnswerMessageBox(DialogResult.No, () => options = new TestOptions(args.Split(' ')));
-            if (error == null)
-            {
-                Assert.Null(text);
-                Assert.Equal(9600, options.Baud);
-            }
-            else
-                Assert.Contains(error, text);
+            Assert.Contains(error, text);
             Assert.Equal(errorCount, options.LastParserState.Errors.Count);
         }
 

@@ -77,9 +77,7 @@ namespace GSatMicroToolkit.Tests
                 Assert.Contains(Ui.Get<GpsSatelliteList>(form, "gpsMicroSatelliteList"), x => x.SVID == 13);
 
                 Ui.Get<CheckBox>(form, "ShowSimulatedSBASSatsCB").Checked = false;
-                // At some hours the sun or moon icon, drawn before the satellites, stands there.
-                bool sunOrMoon = Near(form, "_simulatedSun", elevation, 180) || Near(form, "_simulatedMoon", elevation, 180);
-                Assert.True(sunOrMoon || Ui.WaitUntil(() => !IconAt(form, picture, "_sbasSatInactiveImage", elevation, 180)));
+                Assert.True(Ui.WaitUntil(() => !IconAt(form, picture, "_sbasSatInactiveImage", elevation, 180)));
                 form.Close();
             }
         }
@@ -91,13 +89,6 @@ namespace GSatMicroToolkit.Tests
                 if (c is TabPage page)
                     ((TabControl)page.Parent).SelectedTab = page;
             Ui.Pump();
-        }
-
-        /// <summary>True when the sun or moon ("_simulatedSun", "_simulatedMoon") is within 10 degrees.</summary>
-        static bool Near(Form form, string body, double elevation, double azimuth)
-        {
-            return Math.Abs(Convert.ToDouble(Ui.Get<object>(form, body + "Elevation")) - elevation) < 10
-                && Math.Abs(Convert.ToDouble(Ui.Get<object>(form, body + "Azimuth")) - azimuth) < 10;
         }
 
         /// <summary>True when the centre of the icon is drawn where the sky plot puts that direction.</summary>

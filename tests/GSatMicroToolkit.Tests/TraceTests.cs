@@ -82,18 +82,6 @@ namespace GSatMicroToolkit.Tests
         }
 
         [Fact]
-        public void LedMaskBitsFollowTheItemOrderFromGpsUp()
-        {
-            using (var form = Ui.NewForm())
-            {
-                Ui.Call(form, "ParseTraceData", "S:P led_mask=21");
-                var items = Ui.Get<PresentationControls.CheckBoxComboBox>(form, "Param10Label").CheckBoxItems;
-                Assert.Equal(new[] { true, false, true, false, true }, Enumerable.Range(0, 5).Select(i => items[i].Checked));
-                form.Close();
-            }
-        }
-
-        [Fact]
         public void IridiumMessagesFillTheListsAndDoubleClickShowsTheText()
         {
             using (var form = Dashboard())

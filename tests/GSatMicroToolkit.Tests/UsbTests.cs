@@ -50,13 +50,16 @@ namespace GSatMicroToolkit.Tests
         }
 
         [Fact]
-        public void StartsWithoutTheTrackerAttached()
+        public void StartFindsTheTrackerAttached()
         {
-            using (var form = Ui.NewForm())
+            WithDevices(root =>
             {
-                Assert.False(Ui.Get<bool>(form, "GSatMicroUSBConnected"));
-                form.Close();
-            }
+                using (var form = Ui.NewForm())
+                {
+                    Assert.True(Ui.Get<bool>(form, "GSatMicroUSBConnected"));
+                    form.Close();
+                }
+            }, "10c4:8819:ttyUSB0");
         }
 
         [Fact]
