@@ -96,21 +96,19 @@ namespace GSatMicroToolkit.Tests
         }
 
         /// <summary>
-        /// Answers the file dialog once the program shows it, as a user would: types the path into
-        /// the file name box and presses Save/Open (the fields of Mono's own dialog).
+        /// Answers the file dialog once the program shows it, which is after the click has
+        /// returned, as a user would.
         /// </summary>
         static void AnswerFileDialog(FileDialog dialog, string path)
         {
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                var shown = (Form)typeof(FileDialog).GetField("form", all).GetValue(dialog);
+                var shown = (Form)typeof(FileDialog).GetField("form", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
                 if (shown == null || !shown.Visible)
                     return;
                 timer.Dispose();
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dialog)).Text = path;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dialog)).PerformClick();
+                ModalDialog.AnswerFileDialog(shown, path);
             };
             timer.Start();
         }

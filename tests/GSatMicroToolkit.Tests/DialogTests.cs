@@ -9,11 +9,12 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using WELLANO.GSatMicroToolkit.Properties;
 using Xunit;
 
 namespace GSatMicroToolkit.Tests
 {
-    /// <summary>About, Help contents, printing the shell text and the map link.</summary>
+    /// <summary>About, Help contents, printing the shell text, the map link, firmware Browse and Load Package.</summary>
     public class DialogTests
     {
         [Fact]
@@ -112,6 +113,62 @@ namespace GSatMicroToolkit.Tests
             finally
             {
                 Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void BrowsedFirmwareIsCopiedIntoTheLocalRepositoryAndListed()
+        {
+            // The repository lies under the application data folder, which Mono takes from XDG_CONFIG_HOME.
+            string folder = Path.Combine(Path.GetTempPath(), "fwtest-" + Guid.NewGuid().ToString("N"));
+            string firmware = Path.Combine(folder, "gsat-3.2.1.bin");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(firmware, "firmware");
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+            try
+            {
+                using (var form = Ui.NewForm())
+                {
+                    var tabs = Ui.Get<TabControl>(form, "MainTabControl");
+                    tabs.SelectedTab = tabs.TabPages["FWLoaderPage"];
+                    ModalDialog.AnswerMessageBox(DialogResult.Yes, () => ModalDialog.Handle(dialog => ModalDialog.AnswerFileDialog(dialog, firmware),
+                        () => Ui.Get<Button>(form, "browseFWButton").PerformClick()));
+
+                    var box = Ui.Get<ComboBox>(form, "FWFilepath");
+                    Assert.Equal(firmware, box.Text);
+                    Assert.Equal("firmware", File.ReadAllText(Path.Combine(folder, "config", "GSatMicroFirmwareFiles", "gsat-3.2.1.bin")));
+                    Assert.Equal("gsat-3.2.1.bin", Path.GetFileName((string)Assert.Single(box.Items)));
+                    form.Close();
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void LoadPackageKeepsTheChosenPath()
+        {
+            string package = Path.Combine(Path.GetTempPath(), "pkg" + Guid.NewGuid().ToString("N") + ".gsepack");
+            File.WriteAllText(package, "package");
+            string saved = Settings.Default.PackageFile;
+            try
+            {
+                using (var form = Ui.NewForm())
+                {
+                    ModalDialog.Handle(dialog => ModalDialog.AnswerFileDialog(dialog, package),
+                        () => Ui.Call(form, "loadPackageToolStripMenuItem_Click", form, EventArgs.Empty));
+                    Assert.Equal(package, Settings.Default.PackageFile);
+                    form.Close();
+                }
+            }
+            finally
+            {
+                Settings.Default.PackageFile = saved;
+                File.Delete(package);
             }
         }
     }

@@ -116,5 +116,20 @@ namespace GSatMicroToolkit.Tests
             }, action);
             return text;
         }
+
+        /// <summary>
+        /// Answers Mono's file dialog, whose form keeps the dialog object in its owner field, as a
+        /// user would: types the path into the file name box and presses Open or Save.
+        /// </summary>
+        public static bool AnswerFileDialog(Form form, string path)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic;
+            var dialog = form.GetType().GetField("owner", all)?.GetValue(form) as FileDialog;
+            if (dialog == null)
+                return false;
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", all).GetValue(dialog)).Text = path;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", all).GetValue(dialog)).PerformClick();
+            return true;
+        }
     }
 }
