@@ -124,13 +124,13 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     // All three strategy field names are shown through the same numeric table
                     // below.
-                    if (source.Fields[index].Name.Equals("start_strategy") || source.Fields[index].Name.Equals("strategy_store") || source.Fields[index].Name.Equals("strat"))
+                    if (source.Fields[index].Name != null && (source.Fields[index].Name.Equals("start_strategy") || source.Fields[index].Name.Equals("strategy_store") || source.Fields[index].Name.Equals("strat")))
                     {
                         // TraceSubclassesDescriptions must hold an entry for every subclass that
                         // reaches this point, otherwise the indexer throws.
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             // The numeric code becomes a baud rate: 0 → 19200, 1 → 115200, 2 →
                             // 9600, and anything else gives "Unknown". Text that is not a number
@@ -160,11 +160,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("int"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("int"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -174,11 +174,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("simple_start"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("simple_start"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -188,11 +188,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("epf"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("epf"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -202,11 +202,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("gps"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("gps"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // GNSSStatusLabel is also written by hdop here and by gps in subclass
@@ -220,11 +220,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("hdop"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("hdop"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // The HDOP value goes to UpdateHDOPInfo as well as to the status
@@ -238,11 +238,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("thdop"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("thdop"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -252,11 +252,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("hotstart"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("hotstart"))
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // Only the exact lowercase values "no" and "yes" are recognised; any
@@ -282,7 +282,7 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.GNSSInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name.Equals("POLL"))
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("POLL"))
                     {
                         // POLL has no value, so its name is placed in the description column and
                         // the other columns are filled with "N/A".
@@ -308,7 +308,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -342,7 +342,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -366,7 +366,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // Besides the table row, p, s and ehpe each drive a label of their
@@ -383,7 +383,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.GNSSStateLabel.Text = source.Fields[index].Value.ToString();             
@@ -398,7 +398,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.GNSSEhpeLabel.Text = source.Fields[index].Value.ToString();
@@ -413,7 +413,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -429,7 +429,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -453,7 +453,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -482,7 +482,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.GNSSNotificationLabel.Text = source.Fields[index].Value.ToString();
@@ -507,7 +507,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -531,7 +531,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -555,7 +555,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // Only the lowercase values "bin" and "nmea" are mapped; anything else
@@ -586,7 +586,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -610,7 +610,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // Power states are mapped only for off, hibernate and shutdown. Any
@@ -644,7 +644,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -658,7 +658,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.GNSSStatusLabel.Text = source.Fields[index].Value.ToString();
@@ -673,7 +673,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // t_valid and t_settled share one label, so when both are present the
@@ -693,7 +693,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // The field name and its raw text value are passed on to
@@ -744,7 +744,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -758,7 +758,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                         }
@@ -856,7 +856,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.VRegBatLabel.Text = source.Fields[index].Value.ToString();
@@ -871,7 +871,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.PowerStatLabel.Text = source.Fields[index].Value.ToString();
@@ -886,7 +886,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             staticForm.VRegBatLabel.Text = source.Fields[index].Value.ToString();
@@ -897,7 +897,7 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.MainInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("pwr") &&
+                    else if (source.Fields[index].Name != null && source.Fields[index].Name.Equals("pwr") && index + 2 < source.Fields.Length &&
                              source.Fields[index + 1].Name != null && source.Fields[index + 1].Name.Equals("pct") &&
                              source.Fields[index + 2].Name != null && source.Fields[index + 2].Name.Equals("v"))
                     {
@@ -916,7 +916,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[fieldIndex + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[fieldIndex + 2] = source.Fields[index].Name;
-                        if (!source.Fields[index].Value.Equals(null))
+                        if (source.Fields[index].Value != null)
                         {
                             row[fieldIndex + 3] = source.Fields[index].Value;
                             // Error values are shown on their own label as well as in the main

@@ -45,18 +45,15 @@ namespace WELLANO.GSatMicroToolkit
                         // "module_configured" does not use else, but a name can only equal one of
                         // the two strings.
                         staticForm.BLEStatusLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.BLEInfoDGV.Rows.Add(row);
                     }
                     if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("module_configured"))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.BLEInfoDGV.Rows.Add(row);
                     }
-                    
-                    // The add runs once per field, not once per match. A field that matches no
-                    // name still adds a row holding whatever values the array already has: only
-                    // the time before any match, or the last matched name and value after one.
-                    staticForm.BLEInfoDGV.Rows.Add(row);
                 }
                  
                 
@@ -83,6 +80,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.BLEErrorLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.BLEInfoDGV.Rows.Add(row);
                     }
 
 
@@ -91,9 +89,9 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.BLEInfoDGV.Rows.Add(row);
                     }
                  
-                    staticForm.BLEInfoDGV.Rows.Add(row);
                 }
             }
             else if ((source.Subclass != null) && ((source.Subclass == "C")))
@@ -117,9 +115,9 @@ namespace WELLANO.GSatMicroToolkit
                         // Errors from subclass "C" share the error label with subclass "P", so the
                         // label shows whichever error arrived last.
                         staticForm.BLEErrorLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.BLEInfoDGV.Rows.Add(row);
                     }
 
-                    staticForm.BLEInfoDGV.Rows.Add(row);
                 }
 
             }
@@ -167,6 +165,7 @@ namespace WELLANO.GSatMicroToolkit
                                 break;
                             }
                         }
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
 
 
@@ -179,6 +178,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.GPIOCheckInLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("pwr"))
                     {
@@ -186,12 +186,14 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.GPIOPowerStatLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("led"))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("wk_reason"))
                     {
@@ -255,12 +257,14 @@ namespace WELLANO.GSatMicroToolkit
                             }
                         }
 
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("desc"))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("pwr_btn_down"))
                     {
@@ -272,6 +276,7 @@ namespace WELLANO.GSatMicroToolkit
                         // Times are shown as the raw value with "ms." appended; no unit conversion
                         // is done.
                         staticForm.GPIOPowerTimeLabel.Text = (source.Fields[idx].Value.ToString() + "ms.");
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("chk_btn_down"))
                     {
@@ -279,6 +284,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.GPIOCheckInTimeLabel.Text = (source.Fields[idx].Value.ToString() + "ms.");
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("cfg_btn_down"))
                     {
@@ -287,8 +293,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.GPIOConfigLabel.Text = (source.Fields[idx].Name);
                         staticForm.GPIOConfigTimeLabel.Text = (source.Fields[idx].Value.ToString() + "ms.");
+                        staticForm.IOInfoDGV.Rows.Add(row);
                     }
-                    staticForm.IOInfoDGV.Rows.Add(row);
                 }
             }
 
@@ -312,16 +318,15 @@ namespace WELLANO.GSatMicroToolkit
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
                 {
-                    // A field with a null value is skipped here. Its row still shows the
-                    // previously filled name and value.
+                    // A field with a null name or value is skipped here and adds no row.
                     if ((source.Fields[idx].Name != null) && (source.Fields[idx].Value != null))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
 
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
-                    staticForm.MainInfoDGV.Rows.Add(row);
                 }
             }
             else if ((source.Subclass != null) && (source.Subclass == "T"))
@@ -343,12 +348,14 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("thresh"))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("alert"))
                     {
@@ -375,8 +382,8 @@ namespace WELLANO.GSatMicroToolkit
                                 break;
                             }
                         }
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
-                    staticForm.MainInfoDGV.Rows.Add(row); 
                 }
             }
             else if ((source.Subclass != null) && (source.Subclass == "I"))
@@ -398,6 +405,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.MainInfoeLuaVerLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("gs_version"))
                     {
@@ -405,6 +413,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.MainInfoGSatMicroVerLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("init"))
                     {
@@ -446,6 +455,7 @@ namespace WELLANO.GSatMicroToolkit
                                 break;
                             }
                         }
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("error"))
                     {
@@ -467,9 +477,9 @@ namespace WELLANO.GSatMicroToolkit
                                 break;
                             }
                         }
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
 
-                    staticForm.MainInfoDGV.Rows.Add(row);
             }
             }
             else if ((source.Subclass != null) && (source.Subclass == "RP"))
@@ -519,6 +529,7 @@ namespace WELLANO.GSatMicroToolkit
                                     break;
                                 }
                         }
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
                     // This is a separate if, so the "gs_version" value reaches the same version
                     // label that subclass "I" uses.
@@ -529,8 +540,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         // Whichever of "I" or "RP" reports a version last sets the label.
                         staticForm.MainInfoGSatMicroVerLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
-                    staticForm.MainInfoDGV.Rows.Add(row);
                 }
             }
         }
@@ -558,8 +569,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.MainInfoDGV.Rows.Add(row);
                     }
-                    staticForm.MainInfoDGV.Rows.Add(row);
                 }
             }
 
@@ -601,12 +612,14 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("INT1src") || source.Fields[idx].Name.Equals("hd") || source.Fields[idx].Name.Equals("INT2src") || source.Fields[idx].Name.Equals("INT1_THS_A") || source.Fields[idx].Name.Equals("INT2_THS_A") || source.Fields[idx].Name.Equals("CTRL_REG1_A") || source.Fields[idx].Name.Equals("CTRL_REG2_A") || source.Fields[idx].Name.Equals("CTRL_REG3_A") || source.Fields[idx].Name.Equals("CTRL_REG4_A") || source.Fields[idx].Name.Equals("CTRL_REG6_A") || source.Fields[idx].Name.Equals("STATUS_REG_A") || source.Fields[idx].Name.Equals("INT1_CFG_A") || source.Fields[idx].Name.Equals("INT1_DURATION_A") || source.Fields[idx].Name.Equals("REFERENCE_REG_A") || source.Fields[idx].Name.Equals("minPower")))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("mx") || source.Fields[idx].Name.Equals("my")))
                     {
@@ -619,10 +632,10 @@ namespace WELLANO.GSatMicroToolkit
                         double temp_mx_my_mz = 0;
                         Double.TryParse(temp_m, out temp_mx_my_mz);
 
-                        // Only values that parse and are greater than zero are scaled. Zero,
-                        // negative and unparseable values stay as the raw text, because TryParse
-                        // leaves the value at 0 on failure.
-                        if (temp_mx_my_mz > 0)
+                        // Every value that parses is scaled, negative ones too. Zero and
+                        // unparseable values stay as the raw text, because TryParse leaves the
+                        // value at 0 on failure.
+                        if (temp_mx_my_mz != 0)
                         {
                             // Raw counts are divided by 1100 and rounded to 4 decimals, for
                             // example 550 becomes 0.5 gauss and 1650 becomes 1.5 gauss.
@@ -632,6 +645,7 @@ namespace WELLANO.GSatMicroToolkit
                         {
                             row[(dgv_row + 3)] = source.Fields[idx].Value + " gauss";
                         }
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("mz"))
                     {
@@ -644,9 +658,9 @@ namespace WELLANO.GSatMicroToolkit
                         double temp_mz = 0;
                         Double.TryParse(temp_m, out temp_mz);
 
-                        // As with x and y, a value that is zero, negative or unparseable is shown
-                        // as the raw text.
-                        if (temp_mz > 0)
+                        // As with x and y, a value that is zero or unparseable is shown as the
+                        // raw text.
+                        if (temp_mz != 0)
                         {
                            // The z axis uses a divisor of 980 instead of 1100, for example 490
                            // becomes 0.5 gauss and 1960 becomes 2 gauss.
@@ -654,8 +668,9 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         else
                         {
-                            row[(dgv_row + 3)] = source.Fields[idx].Value + " G";
+                            row[(dgv_row + 3)] = source.Fields[idx].Value + " gauss";
                         }
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("ax") || source.Fields[idx].Name.Equals("ay") || source.Fields[idx].Name.Equals("az")))
                     {
@@ -668,9 +683,9 @@ namespace WELLANO.GSatMicroToolkit
                         double temp_ax_ay_az = 0;
                         Double.TryParse(temp_a, out temp_ax_ay_az);
 
-                        // Zero, negative and unparseable readings are shown unscaled, followed by
-                        // the unit.
-                        if (temp_ax_ay_az > 0)
+                        // Zero and unparseable readings are shown unscaled, followed by the
+                        // unit.
+                        if (temp_ax_ay_az != 0)
                         {
                             // Raw counts are divided by 16384 and rounded to 4 decimals, for
                             // example 8192 becomes 0.5 G and 16384 becomes 1 G.
@@ -680,6 +695,7 @@ namespace WELLANO.GSatMicroToolkit
                         {
                             row[(dgv_row + 3)] = source.Fields[idx].Value + " G";
                         }
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("immediateTX"))
                     {
@@ -687,15 +703,16 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
 
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Contains("pendingTX"))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name; 
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
 
-                    staticForm.AccellnfoDGV.Rows.Add(row);
                 }
             }
             else if ((source.Subclass != null) && (source.Subclass == "S"))
@@ -716,6 +733,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelSensorsLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
 
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("or")))
@@ -725,6 +743,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         // "or" is shown as received on the orientation label.
                         staticForm.AccelOrientLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
 
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("accel")))
@@ -733,6 +752,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelStatLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("mag")))
                     {
@@ -742,8 +762,8 @@ namespace WELLANO.GSatMicroToolkit
                         // "mag" writes to the same label as "accel", so the label shows whichever
                         // of the two comes later in the message.
                         staticForm.AccelStatLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
-                    staticForm.AccellnfoDGV.Rows.Add(row);
                 }
             }
             else if ((source.Subclass != null) && source.Subclass == "E")
@@ -766,10 +786,10 @@ namespace WELLANO.GSatMicroToolkit
                         // Errors from subclass "E" and from messages without a subclass share one
                         // error label.
                         staticForm.AccelErrorLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
 
 
-                    staticForm.AccellnfoDGV.Rows.Add(row);
                 }
             }
                 //
@@ -795,12 +815,9 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelErrorLabel.Text = source.Fields[idx].Value.ToString();
+                        staticForm.AccellnfoDGV.Rows.Add(row);
                     }
 
-
-                    // As in the other handlers, the add runs once per field whether or not that
-                    // field matched.
-                    staticForm.AccellnfoDGV.Rows.Add(row);
                 }
             }
         }

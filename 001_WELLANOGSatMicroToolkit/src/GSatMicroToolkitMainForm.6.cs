@@ -23,8 +23,9 @@ namespace WELLANO.GSatMicroToolkit
             staticForm.IridiumPowerStateLabel.Text = "On";
             if (source.Subclass != null && source.Subclass == "RX")
             {
-                object[] row = new object[3];
+                object[] row = new object[4];
                 int currRow = 0;
+                row[currRow] = DateTime.Now.ToLongTimeString();
 
                 for (int i = 0; i < source.Fields.Length; i++)
                 {
@@ -40,26 +41,26 @@ namespace WELLANO.GSatMicroToolkit
                     }
                     else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("err"))
                     {
-                        row[currRow] = TraceSubclassesDescriptions[source.Subclass];
-                        row[currRow + 1] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
+                        row[currRow + 2] = source.Fields[i].Name;
+                        if (source.Fields[i].Value != null)
                         {
-                            row[currRow + 2] = source.Fields[i].Value;
+                            row[currRow + 3] = source.Fields[i].Value;
                         }
                         else
                         {
-                            row[currRow + 2] = "Unavailable";
+                            row[currRow + 3] = "Unavailable";
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
                     else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("recv_cmd"))
                     {
-                        row[currRow] = TraceSubclassesDescriptions[source.Subclass];
-                        row[currRow + 1] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
+                        row[currRow + 2] = source.Fields[i].Name;
+                        if (source.Fields[i].Value != null)
                         {
                             object cvalue = source.Fields[i].Value;
-                            row[currRow + 2] = cvalue;
+                            row[currRow + 3] = cvalue;
 
                             ListViewItem l = new ListViewItem(DateTime.Now.ToLongTimeString());
                             l.Tag = cvalue;
@@ -73,7 +74,7 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         else
                         {
-                            row[currRow + 2] = "Unavailable";
+                            row[currRow + 3] = "Unavailable";
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
@@ -83,6 +84,7 @@ namespace WELLANO.GSatMicroToolkit
             {   
                 object[] row = new object[4];
                 int currRow = 0;
+                row[currRow] = DateTime.Now.ToLongTimeString();
 
                 for (int i = 0; i < source.Fields.Length; i++)
                 {
@@ -96,11 +98,11 @@ namespace WELLANO.GSatMicroToolkit
                             (string)new StringConverter().ConvertFromString(source.Fields[i].Value.ToString())));
                         staticForm.MessagesLogLV.Items.Add(l);
                     }
-                    if (source.Fields[i].Name.Equals("msg"))
+                    if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("msg"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
 
@@ -133,11 +135,11 @@ namespace WELLANO.GSatMicroToolkit
 
                 for (int i = 0; i < source.Fields.Length; i++)
                 {
-                    if (source.Fields[i].Name.Equals("sbdring"))
+                    if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("sbdring"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                         }
@@ -147,11 +149,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("time"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("time"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             staticForm.isTimeAvalLabel.Text = source.Fields[i].Value.ToString();
@@ -162,11 +164,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("int"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("int"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                         }
@@ -176,13 +178,13 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("t_tx") || source.Fields[i].Name.Equals("t_lockout") ||
+                    else if (source.Fields[i].Name != null && (source.Fields[i].Name.Equals("t_tx") || source.Fields[i].Name.Equals("t_lockout") ||
                              source.Fields[i].Name.Equals("t_timeout") || source.Fields[i].Name.Equals("t_tx_fail") ||
-                             source.Fields[i].Name.Equals("t_signal"))
+                             source.Fields[i].Name.Equals("t_signal")))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             staticForm.IridiumTimeAwakeLabel.Text = source.Fields[i].Value.ToString();
@@ -193,11 +195,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("query"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("query"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             staticForm.queryStatusLabel.Text = source.Fields[i].Value.ToString();
@@ -208,11 +210,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("mo"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("mo"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             // convert Iridium MO status code 'source.Fields[i].Value' to string, "else" may contain error #
@@ -427,11 +429,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("momsn"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("momsn"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
 
@@ -443,11 +445,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("mt"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("mt"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
 
@@ -474,11 +476,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("mtmsn"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("mtmsn"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             staticForm.mtMSNLabel.Text = source.Fields[i].Value.ToString();
@@ -489,11 +491,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("len"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("len"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
 
@@ -505,11 +507,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("qd"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("qd"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null) &&
+                        if (source.Fields[i].Value != null &&
                             ((source.Fields[i].Value.Equals("0")) || (source.Fields[i].Value.Equals("1"))))
                         {
                             row[currRow + 3] = source.Fields[i].Value;
@@ -532,11 +534,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("a"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("a"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null) &&
+                        if (source.Fields[i].Value != null &&
                             ((source.Fields[i].Value.Equals("0")) || (source.Fields[i].Value.Equals("1"))))
                         {
                             row[currRow + 3] = source.Fields[i].Value;
@@ -559,11 +561,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("lockout") || source.Fields[i].Name.Equals("timer"))
+                    else if (source.Fields[i].Name != null && (source.Fields[i].Name.Equals("lockout") || source.Fields[i].Name.Equals("timer")))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             staticForm.lockoutLabel.Text = source.Fields[i].Value.ToString();
@@ -574,11 +576,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("retries_left"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("retries_left"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             staticForm.retriesLabel.Text = source.Fields[i].Value.ToString();
@@ -589,11 +591,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("signal"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("signal"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             if (source.Fields[i].Value.Equals("no"))
@@ -642,11 +644,11 @@ namespace WELLANO.GSatMicroToolkit
 
                 for (int i = 0; i < source.Fields.Length; i++)
                 {
-                    if (source.Fields[i].Name.Equals("pwr"))
+                    if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("pwr"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             switch ((source.Fields[i].Value).ToString())
@@ -668,11 +670,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("radio"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("radio"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             switch ((source.Fields[i].Value).ToString())
@@ -700,11 +702,11 @@ namespace WELLANO.GSatMicroToolkit
                         }
                         staticForm.IridiumInfoDGV.Rows.Add(row);
                     }
-                    else if (source.Fields[i].Name.Equals("signal"))
+                    else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("signal"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                             switch ((source.Fields[i].Value).ToString())
@@ -736,11 +738,11 @@ namespace WELLANO.GSatMicroToolkit
 
                 for (int i = 0; i < source.Fields.Length; i++)
                 {
-                    if (source.Fields[i].Name.Equals("int"))
+                    if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("int"))
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                         }
@@ -764,7 +766,7 @@ namespace WELLANO.GSatMicroToolkit
                     {
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
-                        if (!source.Fields[i].Value.Equals(null))
+                        if (source.Fields[i].Value != null)
                         {
                             row[currRow + 3] = source.Fields[i].Value;
                         }
@@ -796,9 +798,9 @@ namespace WELLANO.GSatMicroToolkit
                             row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                             row[currRow + 2] = source.Fields[i].Name;
                             row[currRow + 3] = source.Fields[i].Value;
+                            staticForm.GSatTrackInfoDGV.Rows.Add(row);
                         }
                     }
-                    staticForm.GSatTrackInfoDGV.Rows.Add(row);
                 }
             }
             else if (source.Subclass != null && source.Subclass == "HC")
@@ -819,9 +821,9 @@ namespace WELLANO.GSatMicroToolkit
                             row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                             row[currRow + 2] = source.Fields[i].Name;
                             row[currRow + 3] = source.Fields[i].Value;
+                            staticForm.GSatTrackInfoDGV.Rows.Add(row);
                         }
                     }
-                    staticForm.GSatTrackInfoDGV.Rows.Add(row);
                 }
             }
             else if (source.Subclass != null && source.Subclass == "DCM")
@@ -840,9 +842,9 @@ namespace WELLANO.GSatMicroToolkit
                             row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                             row[currRow + 2] = source.Fields[i].Name;
                             row[currRow + 3] = source.Fields[i].Value;
+                            staticForm.GSatTrackInfoDGV.Rows.Add(row);
                         }
                     }
-                    staticForm.GSatTrackInfoDGV.Rows.Add(row);
                 }
             }
         }
@@ -863,9 +865,9 @@ namespace WELLANO.GSatMicroToolkit
                             row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                             row[currRow + 2] = source.Fields[i].Name;
                             row[currRow + 3] = source.Fields[i].Value;
+                            staticForm.AESInfoDGV.Rows.Add(row);
                         }
                     }
-                    staticForm.AESInfoDGV.Rows.Add(row);
                 }
             }
             else if (source.Subclass != null && source.Subclass == "SHK")
@@ -881,8 +883,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[currRow + 1] = TraceSubclassesDescriptions[source.Subclass];
                         row[currRow + 2] = source.Fields[i].Name;
                         row[currRow + 3] = source.Fields[i].Value;
+                        staticForm.AESInfoDGV.Rows.Add(row);
                     }
-                    staticForm.AESInfoDGV.Rows.Add(row);
                 }
             }
         }
@@ -909,8 +911,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[currRow + 2] = source.Fields[i].Name;
                         row[currRow + 3] = source.Fields[i].Value;
                         ProcessLEDMask((int)new Int32Converter().ConvertFromString(source.Fields[i].Value.ToString()));
+                        staticForm.LEDInfoDGV.Rows.Add(row);
                     }
-                    staticForm.LEDInfoDGV.Rows.Add(row);
                 }
             }
         }

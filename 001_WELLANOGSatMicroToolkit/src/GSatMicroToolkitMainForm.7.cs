@@ -37,8 +37,7 @@ namespace WELLANO.GSatMicroToolkit
             if (source.Subclass != null && source.Subclass == "SC")
             {
                 // Slot 0 holds the time, 1 the subclass description, 2 the field name and 3 the
-                // value. The same array is added once per field, so a field whose name does not
-                // match keeps the previous field's values in slots 1 to 3.
+                // value. The same array is filled again and added for each matched field.
                 object[] items = new object[source.Fields.Length + 3];
                 int i = 0;
                 items[i] = DateTime.Now.ToLongTimeString();
@@ -54,10 +53,9 @@ namespace WELLANO.GSatMicroToolkit
                             items[i + 1] = TraceSubclassesDescriptions[source.Subclass];
                             items[i + 2] = source.Fields[k].Name;
                             items[i + 3] = source.Fields[k].Value;
+                            staticForm.CacheInfoDGV.Rows.Add(items);
                         }
                     }
-                    // A row is added for every field, matched or not.
-                    staticForm.CacheInfoDGV.Rows.Add(items);
                 }
             }
             else if (source.Subclass != null && source.Subclass == "GC")
@@ -71,7 +69,7 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if (source.Fields[0].Name != null && source.Fields[0].Name.Equals("id") &&
                         source.Fields[1].Name != null && source.Fields[1].Name.Equals("term") &&
-                        source.Fields[0].Name != null && source.Fields[2].Name.Equals("msg"))
+                        source.Fields[2].Name != null && source.Fields[2].Name.Equals("msg"))
                     {
                         //GSC id=0, term=0, msg="Scheduled CoFM #3376: {"fix_period”:100000,"pwr_stdby_on":false,"pwr_wakeup_holdoff_ms":0}"
                         //GSC id=0, term=1, msg="Done in 340 ms"
@@ -121,9 +119,9 @@ namespace WELLANO.GSatMicroToolkit
                             staticForm.MTMessagesLV.Items.Add(item);
                         }
                     }
-                    else if (source.Fields[0].Name.Equals("id") &&
-                        source.Fields[1].Name.Equals("term") &&
-                        source.Fields[2].Name.Equals("bin"))
+                    else if (source.Fields[0].Name != null && source.Fields[0].Name.Equals("id") &&
+                        source.Fields[1].Name != null && source.Fields[1].Name.Equals("term") &&
+                        source.Fields[2].Name != null && source.Fields[2].Name.Equals("bin"))
                     {
                         //GSC id=0, term=0, bin="010000040400000006ce4c5a"
                         //GSC id=0, term=2, bin="8100000abc0000ac02ab001f0300064c"
@@ -166,8 +164,8 @@ namespace WELLANO.GSatMicroToolkit
                         }
                     }
                 }
-                // The same reused array as above. A row is added per field, even after the MT list
-                // has been updated.
+                // The same reused array as above. A row is added per matched field, even after the MT
+                // list has been updated.
                 for (int k = 0; k < source.Fields.Length; k++)
                 {
                     if (source.Fields[k].Name != null)
@@ -179,9 +177,9 @@ namespace WELLANO.GSatMicroToolkit
                             items[i + 1] = TraceSubclassesDescriptions[source.Subclass];
                             items[i + 2] = source.Fields[k].Name;
                             items[i + 3] = source.Fields[k].Value;
+                            staticForm.CacheInfoDGV.Rows.Add(items);
                         }
                     }
-                    staticForm.CacheInfoDGV.Rows.Add(items);
                 }
             }
             else if (source.Subclass != null && source.Subclass == "CC")
@@ -199,9 +197,9 @@ namespace WELLANO.GSatMicroToolkit
                             items[i + 1] = TraceSubclassesDescriptions[source.Subclass];
                             items[i + 2] = source.Fields[k].Name;
                             items[i + 3] = source.Fields[k].Value;
+                            staticForm.CacheInfoDGV.Rows.Add(items);
                         }
                     }
-                    staticForm.CacheInfoDGV.Rows.Add(items);
                 }
             }
         }

@@ -65,9 +65,14 @@ namespace GSatMicroToolkit.Tests
         [InlineData("U: \"autorun.lua: report sent\"", "MainInfoDGV", 0, "AutorunLastMsgLabel", "autorun.lua: report sent")]
         [InlineData("A: err=i2c_timeout", "AccellnfoDGV", 1, "AccelErrorLabel", "i2c_timeout")]
         [InlineData("I:T signal=4, mt=1", "IridiumInfoDGV", 2, "mtStatusLabel", "SBD message successfully received from the GSS")]
-        [InlineData("GS:DCM aes_ccm=ok, len=32", "GSatTrackInfoDGV", 2, null, null)]
-        [InlineData("E:SHK key=\"2b7e1516\"", "AESInfoDGV", 1, null, null)]
-        [InlineData("L:S mask=5", "LEDInfoDGV", 1, null, null)]
+        [InlineData("GS:DCM aes_ccm=ok, seq=4, len=32", "GSatTrackInfoDGV", 2, null, null)]
+        [InlineData("GS:EP pos_enc=1a2b, seq=4", "GSatTrackInfoDGV", 1, null, null)]
+        [InlineData("GS:HC warn=low, seq=4", "GSatTrackInfoDGV", 1, null, null)]
+        [InlineData("E:SHK key=\"2b7e1516\", seq=4", "AESInfoDGV", 1, null, null)]
+        [InlineData("E:T invalidKey=1, seq=4", "AESInfoDGV", 1, null, null)]
+        [InlineData("L:S mask=5, seq=4", "LEDInfoDGV", 1, null, null)]
+        [InlineData("G:T 42, strat=1", "GNSSInfoDGV", 1, null, null)]
+        [InlineData("I:TX 42, msg=0x41", "IridiumInfoDGV", 1, null, null)]
         [InlineData("C:SC id=3, term=1, l=2, e=0", "CacheInfoDGV", 4, null, null)]
         public void EachTraceFamilyAddsItsRowsAndLabels(string trace, string grid, int rows, string label, string text)
         {
@@ -86,8 +91,12 @@ namespace GSatMicroToolkit.Tests
         {
             using (var form = Dashboard())
             {
-                Ui.Call(form, "ParseTraceData", "I:RX buf=0x48656c6c6f2c2062617365\r\nI:TX msg=0x706f73203436");
+                Ui.Call(form, "ParseTraceData", "I:RX buf=0x48656c6c6f2c2062617365\r\nI:TX msg=0x706f73203436\r\nI:RX err=timeout");
                 var log = Ui.Get<ListView>(form, "MessagesLogLV");
+                // Time, description, name, value.
+                var error = Ui.Get<DataGridView>(form, "IridiumInfoDGV").Rows[1];
+                Assert.Equal(new object[] { "RX", "err", "timeout" }, new[] { 1, 2, 3 }.Select(i => error.Cells[i].Value));
+                Assert.False(string.IsNullOrEmpty(error.Cells[0].Value as string));
                 Assert.Equal("Hello, base", log.Items[0].SubItems[3].Text);
                 Assert.Equal("pos 46", Ui.Get<ListView>(form, "MOMessagesLV").Items[0].SubItems[2].Text);
 
@@ -102,6 +111,18 @@ namespace GSatMicroToolkit.Tests
                     return true;
                 }, () => Ui.Call(form, "MessagesLV_DoubleClick", log, EventArgs.Empty));
                 Assert.Equal("Hello, base", shown);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void NegativeMagnetometerAndAccelerometerReadingsAreScaled()
+        {
+            using (var form = Dashboard())
+            {
+                Ui.Call(form, "ParseTraceData", "A:T mx=-550, ax=-8192");
+                var rows = Ui.Get<DataGridView>(form, "AccellnfoDGV").Rows;
+                Assert.Equal(new object[] { (-0.5).ToString() + " gauss", (-0.5).ToString() + " G" }, new[] { 0, 1 }.Select(i => rows[i].Cells[3].Value));
                 form.Close();
             }
         }
