@@ -141,7 +141,7 @@ namespace WELLANO.GSatMicroToolkit
                         default:
                             {
                                 // Reached when the chosen name has a different extension; thrown
-                                // after the dialog, it propagates out of this method.
+                                // after the dialog, it is shown in the status label.
                                 throw new ArgumentOutOfRangeException(filePath);
                             }
                     }
@@ -598,7 +598,14 @@ namespace WELLANO.GSatMicroToolkit
 
         private async void saveParamsBackgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            await SaveParameters();
+            try
+            {
+                await SaveParameters();
+            }
+            catch (Exception x)
+            {
+                ConfigStatusLabel.Text = x.Message.ToString();
+            }
 
             // Save and load re-enable their buttons after awaiting; the write button is not
             // re-enabled here.
@@ -613,7 +620,14 @@ namespace WELLANO.GSatMicroToolkit
 
         private async void loadParamsBackgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            await LoadParameters();
+            try
+            {
+                await LoadParameters();
+            }
+            catch (Exception x)
+            {
+                ConfigStatusLabel.Text = x.Message.ToString();
+            }
 
             loadParamsButton.Enabled = true;
         }

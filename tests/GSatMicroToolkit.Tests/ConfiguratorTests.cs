@@ -185,6 +185,32 @@ namespace GSatMicroToolkit.Tests
         }
 
         [Fact]
+        public void SaveUnderAnotherEndingAndLoadOfABrokenFileAreReportedAndTheButtonsComeBack()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "cfg" + Guid.NewGuid().ToString("N"));
+            string text = Path.Combine(folder, "settings.txt"), broken = Path.Combine(folder, "broken.wellanoMicroStngs");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(broken, "<settings");
+            using (var form = Open())
+            {
+                var status = Ui.Get<Label>(form, "ConfigStatusLabel");
+                AnswerFileDialog(Ui.Get<SaveFileDialog>(form, "saveSettingsToFileDialog"), text);
+                Button(form, "saveParamsButton").PerformClick();
+                Assert.True(Ui.WaitUntil(() => Button(form, "saveParamsButton").Enabled));
+                Assert.Contains(".txt", status.Text);
+                Assert.False(File.Exists(text));
+
+                status.Text = "";
+                AnswerFileDialog(Ui.Get<OpenFileDialog>(form, "loadSettingsFromFileDialog"), broken);
+                Button(form, "loadParamsButton").PerformClick();
+                Assert.True(Ui.WaitUntil(() => Button(form, "loadParamsButton").Enabled));
+                Assert.NotEqual("", status.Text);
+                form.Close();
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void SetDefaultsFillsEveryTickedEditor()
         {
             using (var pty = new Pty())
