@@ -124,6 +124,8 @@ namespace WELLANO.GSatMicroToolkit
        // giving a drop shadow that keeps the label readable over the globe.
        graphics.DrawString(labelText, labelFont, (Brush) shadowBrush, (float) x, (float) y);
        graphics.DrawString(labelText, labelFont, (Brush) textBrush, (float) (x - 1), (float) (y - 1));
+       shadowBrush.Dispose();
+       textBrush.Dispose();
      }
 
      private void GSatMicroPositionUpdated()
@@ -342,7 +344,7 @@ namespace WELLANO.GSatMicroToolkit
        double eclipticLongitude = (eclipticLongitudeDeg - Math.Floor(eclipticLongitudeDeg / 360.0) * 360.0) * RADS;
        // Turns ecliptic longitude into right ascension with a series in sin(2L) and sin(4L). The
        // coefficients are in degrees, so the bracket is converted to radians before subtracting.
-       double rightAscension = eclipticLongitude - (2.466 * Math.Sin(2.0 * eclipticLongitude) + 0.053 * Math.Sin(4.0 * eclipticLongitude)) * RADS;
+       double rightAscension = eclipticLongitude - (2.466 * Math.Sin(2.0 * eclipticLongitude) - 0.053 * Math.Sin(4.0 * eclipticLongitude)) * RADS;
        double declination = Math.Atan(Math.Tan((23.4393 - 0.013 * centuries) * RADS) * Math.Sin(rightAscension));
        // Hour angle in radians, zero at local solar noon (720 minutes) and positive before noon.
        // At 4 minutes per degree, 06:00 local gives +90 degrees.
@@ -475,6 +477,9 @@ namespace WELLANO.GSatMicroToolkit
            }
          }
        }
+       graphics.Dispose();
+       dayBrush.Dispose();
+       nightBrush.Dispose();
        return bitmap;
      }
 
@@ -506,6 +511,9 @@ namespace WELLANO.GSatMicroToolkit
            }
          }
        }
+       graphics.Dispose();
+       dayBrush.Dispose();
+       nightBrush.Dispose();
        return bitmap;
      }
 

@@ -467,8 +467,8 @@ namespace WELLANO.GSatMicroToolkit
         /// </summary>
         private async Task BrowseFirmwareFileAsync()
         {
-            // Any exception from the dialog, the folder creation or the copy is ignored, and no
-            // status is shown to the user.
+            // Any exception from the dialog, the folder creation or the copy is shown to the user
+            // in a message box.
             try
             {
                 // The filter and default extension are set again before every showing. They are
@@ -479,9 +479,9 @@ namespace WELLANO.GSatMicroToolkit
                 if (DialogResult.OK == staticForm.browseFWFileDialog.ShowDialog())
                 {
                     string extension = Path.GetExtension(staticForm.browseFWFileDialog.FileName);
-                    // The check is on the extension only and is case-sensitive, so a file ending
-                    // in ".BIN" is rejected. The file contents are not checked.
-                    if (extension == ".bin")
+                    // The check is on the extension only, in any case. The file contents are not
+                    // checked.
+                    if (string.Equals(extension, ".bin", StringComparison.OrdinalIgnoreCase))
                     {
                         string fileName = staticForm.browseFWFileDialog.FileName;
                         FWFilepath.Text = fileName;
@@ -500,7 +500,7 @@ namespace WELLANO.GSatMicroToolkit
                             }
                             string destination = repositoryFolder + "\\" + Path.GetFileName(fileName);
                             // File.Copy without the overwrite flag throws if a file with the same
-                            // name is already in the repository. The outer catch then swallows the
+                            // name is already in the repository. The outer catch then shows the
                             // error, and the list is not refreshed.
                             File.Copy(fileName, destination);
                             // The drop-down is rebuilt from every file in the repository folder,
@@ -528,8 +528,9 @@ namespace WELLANO.GSatMicroToolkit
                     FWFilepath.Text = string.Empty;
                 }
             }
-            catch
+            catch (Exception e)
             {
+                MessageBox.Show(e.Message.ToString());
             }
         }
 

@@ -494,6 +494,7 @@ namespace WELLANO.GSatMicroToolkit
             {
                 serialConnected = ConnectSerial(true);
             }
+            scd.Dispose();
         }
 
         /// <summary>
@@ -735,9 +736,7 @@ namespace WELLANO.GSatMicroToolkit
             int n = parts.Length - 1;
             string s = parts[n];
             --n;
-            // Stops at n > 1, so parts[1] is never added; only a path with three or fewer parts
-            // keeps every folder.
-            for (; n > 1; n--)
+            for (; n > 0; n--)
             {
                 if (parts[0].Length + parts[n].Length + s.Length + 2 > length)
                 {

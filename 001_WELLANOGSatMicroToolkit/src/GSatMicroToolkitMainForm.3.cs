@@ -84,6 +84,9 @@ namespace WELLANO.GSatMicroToolkit
         /// </summary>
         private void SerialReadThread()
         {
+            // The port is read through a local copy, because a disconnect on the UI thread can
+            // null _serialPort at any moment.
+            ControlledSerial serialPort = _serialPort;
             while (SerialPortIsOpen())
                 try
                 {
@@ -94,11 +97,11 @@ namespace WELLANO.GSatMicroToolkit
                     // no timeout, Else assume that when Read times out all available data
                     // has been read, and that buffering may be more efficient.
 
-                    _serialPort.ReadTimeout = 100;
+                    serialPort.ReadTimeout = 100;
                     // Reads into the free tail of _receiveBytes, so _receiveIndex is always the
                     // count of unprocessed bytes held at the front of the buffer. A read that
                     // returns zero bytes leaves _receiveIndex unchanged.
-                    int length = _serialPort.Read(_receiveBytes, _receiveIndex, _receiveBytes.Length - _receiveIndex);
+                    int length = serialPort.Read(_receiveBytes, _receiveIndex, _receiveBytes.Length - _receiveIndex);
 
                     _receiveIndex += length;
 
@@ -130,6 +133,11 @@ namespace WELLANO.GSatMicroToolkit
                 catch (IOException)
                 {
                     // port must have closed
+                    break;
+                }
+                catch (InvalidOperationException)
+                {
+                    // the port was closed or disposed by a disconnect
                     break;
                 }
         }
@@ -591,8 +599,10 @@ namespace WELLANO.GSatMicroToolkit
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 string pkgPath = openFileDialog.FileName;
-                // Only the path is stored in settings here, and Save is not called.
+                // The path is saved at once, so the settings reload when the Connect menu opens
+                // keeps it.
                 Properties.Settings.Default.PackageFile = pkgPath;
+                Properties.Settings.Default.Save();
             }
 
         }
@@ -691,6 +701,7 @@ namespace WELLANO.GSatMicroToolkit
             if (commandComboBox.ForeColor == Color.White)
             {
                 commandComboBox.Text = string.Empty;
+                commandComboBox.ForeColor = SystemColors.WindowText;
             }
             else
             {
@@ -1001,6 +1012,7 @@ namespace WELLANO.GSatMicroToolkit
         {
             AboutForm about = new AboutForm(APP_TITLE);
             about.ShowDialog();
+            about.Dispose();
         }
 
 

@@ -240,12 +240,14 @@ namespace WELLANO.GSatMicroToolkit
                 }
                 catch (Exception fe)
                 {
-                    // On failure the stream is closed and the method returns. IsLogStarted stays
-                    // true even though no writer was opened.
+                    // On failure the stream is closed, logging is shown as stopped and the method
+                    // returns.
                     if (_logFileStream != null)
                     {
                         _logFileStream.Close();
                     }
+                    IsLogStarted = false;
+                    StopLog();
                     MessageBox.Show("Failed to save file.\r\rError: " + fe.Message, "Open Log", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
@@ -305,7 +307,7 @@ namespace WELLANO.GSatMicroToolkit
 
         private void PrintPage(object o, PrintPageEventArgs e)
         {
-            if (o != null)
+            if (o != null && this.MainTabControl.SelectedIndex != 3)
             {
                 // print selected only, or whole text
                 if (this.logRichTextBox.SelectedText.Length > 1)
@@ -346,8 +348,8 @@ namespace WELLANO.GSatMicroToolkit
                 myBrush.Dispose();
             }
 
-            // When tab index 3 is selected, the firmware output is drawn on the same page after
-            // the log text, and its HasMorePages result replaces the log's.
+            // When tab index 3 is selected, the firmware output is printed instead of the log
+            // text.
             if (this.MainTabControl.SelectedIndex == 3)
             {
                 // print selected only, or whole text
@@ -772,7 +774,7 @@ namespace WELLANO.GSatMicroToolkit
             if (this._updateSimulatedSatsPicture)
             {
                 this._updateSimulatedSatsPicture = false;
-                this.MapsPicturePaint();
+                this.SimulatedMapsPicturePaint();
             }
         }
 
@@ -878,6 +880,7 @@ namespace WELLANO.GSatMicroToolkit
             await this.DrawSimulatedSatellitesAsync(simulatedSatGraphics, height);
 
             this.SimulatedSatsPictureBox.Image = this._simulatedSatsBitmap;
+            simulatedSatGraphics.Dispose();
         }
         private async void MapsPicturePaint()
         {
@@ -906,6 +909,7 @@ namespace WELLANO.GSatMicroToolkit
             await this.DrawSatellitesAsync(satGraphics, height);
 
             this.GNSSSatsPictureBox.Image = this._gnssBitmap;
+            satGraphics.Dispose();
         }
 
         private void DrawMap(Graphics gnssGraphics, int diameter, int height, int width)
@@ -917,7 +921,7 @@ namespace WELLANO.GSatMicroToolkit
             if ((this._mapBitmap == null) && (this._newMapBitmap == null))
             {
                 // With no map yet, a plain blue disc fills the scope area.
-                gnssGraphics.FillEllipse(new SolidBrush(Color.FromArgb(255, Color.CornflowerBlue)), -width / 2, -height / 2, diameter, diameter);
+                gnssGraphics.FillEllipse(Brushes.CornflowerBlue, -width / 2, -height / 2, diameter, diameter);
             }
             else
             {
@@ -985,7 +989,7 @@ namespace WELLANO.GSatMicroToolkit
             // draw base map, as DrawMap does for the live plot
             if ((this._simulatedMapBitmap == null) && (this._newSimulatedMapBitmap == null))
             {
-                simulatedGraphics.FillEllipse(new SolidBrush(Color.FromArgb(255, Color.CornflowerBlue)), -width / 2, -height / 2, diameter, diameter);
+                simulatedGraphics.FillEllipse(Brushes.CornflowerBlue, -width / 2, -height / 2, diameter, diameter);
             }
             else
             {

@@ -109,6 +109,7 @@ namespace WELLANO.GSatMicroToolkit
                 // button.
                 ValidateForm();
             }
+            dialog.Dispose();
         }
 
         protected override void Dispose(bool disposing)

@@ -65,34 +65,51 @@ namespace GSatMicroToolkit.Tests
             }
         }
 
+        /// <summary>
+        /// Mono's PrintDocument.Print needs an installed printer, so the pages of one job are
+        /// driven as it drives them: Letter paper, one-inch margins, until no more pages (at most
+        /// five).
+        /// </summary>
+        static List<byte[]> Print(Form form)
+        {
+            var document = new PrintDocument();
+            var pages = new List<byte[]>();
+            bool morePages = true;
+            while (morePages && pages.Count < 5)
+            {
+                using (var page = new Bitmap(850, 1100))
+                using (var graphics = Graphics.FromImage(page))
+                using (var png = new MemoryStream())
+                {
+                    graphics.Clear(Color.White);
+                    var e = new PrintPageEventArgs(graphics, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
+                    Ui.Call(form, "PrintPage", document, e);
+                    morePages = e.HasMorePages;
+                    page.Save(png, ImageFormat.Png);
+                    pages.Add(png.ToArray());
+                }
+            }
+            return pages;
+        }
+
         [Fact]
         public void PrintingTwoPagesOfShellTextGivesTwoDifferentPages()
         {
             using (var form = Ui.NewForm())
             {
-                Ui.Get<RichTextBox>(form, "logRichTextBox").Text = string.Join("\n", Enumerable.Range(1, 90).Select(i => "line " + i));
-                // Mono's PrintDocument.Print needs an installed printer, so the pages of one job
-                // are driven as it drives them: Letter paper, one-inch margins, until no more pages
-                // (at most five).
-                var document = new PrintDocument();
-                var pages = new List<byte[]>();
-                bool morePages = true;
-                while (morePages && pages.Count < 5)
-                {
-                    using (var page = new Bitmap(850, 1100))
-                    using (var graphics = Graphics.FromImage(page))
-                    using (var png = new MemoryStream())
-                    {
-                        graphics.Clear(Color.White);
-                        var e = new PrintPageEventArgs(graphics, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
-                        Ui.Call(form, "PrintPage", document, e);
-                        morePages = e.HasMorePages;
-                        page.Save(png, ImageFormat.Png);
-                        pages.Add(png.ToArray());
-                    }
-                }
+                var shell = Ui.Get<RichTextBox>(form, "logRichTextBox");
+                shell.Text = string.Join("\n", Enumerable.Range(1, 90).Select(i => "line " + i));
+                var pages = Print(form);
                 Assert.Equal(2, pages.Count);
                 Assert.NotEqual(pages[0], pages[1]);
+
+                // On the firmware tab its output is printed, and the shell text is not.
+                var tabs = Ui.Get<TabControl>(form, "MainTabControl");
+                tabs.SelectedTab = tabs.TabPages["FWLoaderPage"];
+                Ui.Get<RichTextBox>(form, "firmwareFlashOutputRTB").Text = "flashing done";
+                var firmwarePages = Print(form);
+                shell.Text = "";
+                Assert.Equal(Print(form), firmwarePages);
                 form.Close();
             }
         }
@@ -161,6 +178,9 @@ namespace GSatMicroToolkit.Tests
                 {
                     ModalDialog.Handle(dialog => ModalDialog.AnswerFileDialog(dialog, package),
                         () => Ui.Call(form, "loadPackageToolStripMenuItem_Click", form, EventArgs.Empty));
+                    Assert.Equal(package, Settings.Default.PackageFile);
+                    // Opening the Connect menu reloads the settings.
+                    Ui.Call(form, "connectToolStripMenuItem_DropDownOpening", form, EventArgs.Empty);
                     Assert.Equal(package, Settings.Default.PackageFile);
                     form.Close();
                 }
