@@ -701,7 +701,7 @@ namespace WELLANO.GSatMicroToolkit
             if (commandComboBox.ForeColor == Color.White)
             {
                 commandComboBox.Text = string.Empty;
-                commandComboBox.ForeColor = SystemColors.WindowText;
+                commandComboBox.ForeColor = Color.FromArgb(224, 224, 224);
             }
             else
             {
