@@ -39,9 +39,12 @@ namespace WELLANO.GSatMicroToolkit
             {
                 if (_serialPort.IsOpen)
                 {
-                    // Closing the port makes the pending Read in SerialReadThread fail, which ends
-                    // that loop through the IOException catch or through SerialPortIsOpen.
-                    _serialPort.Close();
+                    // Closing the port makes the next Read in SerialReadThread fail, which ends
+                    // that loop through its catches or through SerialPortIsOpen. The close waits
+                    // for a Read under way, so the port's descriptor is not closed, and taken by
+                    // the next file opened, while that Read still uses it.
+                    lock (_serialPort)
+                        _serialPort.Close();
 
                     // wait for read thread to die
                     if (wait)
@@ -101,7 +104,9 @@ namespace WELLANO.GSatMicroToolkit
                     // Reads into the free tail of _receiveBytes, so _receiveIndex is always the
                     // count of unprocessed bytes held at the front of the buffer. A read that
                     // returns zero bytes leaves _receiveIndex unchanged.
-                    int length = serialPort.Read(_receiveBytes, _receiveIndex, _receiveBytes.Length - _receiveIndex);
+                    int length;
+                    lock (serialPort)
+                        length = serialPort.Read(_receiveBytes, _receiveIndex, _receiveBytes.Length - _receiveIndex);
 
                     _receiveIndex += length;
 

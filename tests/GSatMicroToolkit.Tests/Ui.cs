@@ -32,6 +32,13 @@ namespace GSatMicroToolkit.Tests
                 typeof(CommandLineOptions).GetConstructor(new[] { typeof(string[]) }).Invoke(options, new object[] { args.Length == 0 ? null : args });
                 form.GetType().GetField("_shellCommandLineOptions", All).SetValue(form, options);
             });
+            // The form's own shell timers are not in its components, so a pending one would tick
+            // on after the form is disposed, in the next test's window.
+            form.Disposed += (sender, e) =>
+            {
+                Get<Timer>(form, "_partialLineTimer").Stop();
+                Get<Timer>(form, "_scrollLockTimer").Stop();
+            };
             form.Show();
             Pump();
             return form;
