@@ -12,7 +12,7 @@ export GSAT_BT_PORT="${GSAT_BT_PORT:-47811}"
 mkdir -p "$DIR/bin"
 gcc -shared -fPIC -o "$DIR/bin/ptyshim.so" "$DIR/ptyshim.c" -ldl
 dotnet build -v q -nologo "$DIR/DeviceStandIn.csproj"
-dotnet build -v q -nologo "$ROOT/001_WELLANOGSatMicroToolkit/GSatMicroToolkit.csproj"
+dotnet build -v q -nologo "$ROOT/GSatMicroToolkit/GSatMicroToolkit.csproj"
 
 PIDS=()
 trap 'kill "${PIDS[@]}" 2>/dev/null' EXIT
@@ -24,5 +24,5 @@ while [ ! -e /tmp/ttyGSAT0 ] || [ ! -e /tmp/ttyGSAT1 ]; do sleep 0.1; done
 mono "$DIR/bin/Debug/net48/DeviceStandIn.exe" /tmp/ttyGSAT1 &
 PIDS+=($!)
 
-cd "$ROOT/001_WELLANOGSatMicroToolkit/bin/Debug/net48"
+cd "$ROOT/GSatMicroToolkit/bin/Debug/net48"
 MONO_IOMAP=all LD_PRELOAD="$DIR/bin/ptyshim.so" mono GSatMicroToolkit.exe --port /tmp/ttyGSAT0 --baud 115200
