@@ -669,7 +669,7 @@ namespace WELLANO.GSatMicroToolkit
             staticForm._micro.Latitude = Latitude;
             staticForm._micro.Longitude = Longitude;
             staticForm._currLatitude = Latitude;
-            staticForm._curLongitude = Longitude;
+            staticForm._currLongitude = Longitude;
             staticForm.latLabel.Text = Latitude.ToString();
             staticForm.lonLabel.Text = Longitude.ToString();
             // The map links are hidden only at exactly 0,0, taken as no fix; a real position on

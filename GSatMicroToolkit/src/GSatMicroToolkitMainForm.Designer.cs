@@ -49,7 +49,7 @@ namespace WELLANO.GSatMicroToolkit
                         retrieveFileToolStripMenuItem = Item("Re&trieve File..."),
                         cancelSendToolStripMenuItem = Item("&Cancel Send")),
                     toolStripSeparator2 = new ToolStripSeparator(),
-                    StarStoptLogToolStripMenuItem = Item("Start Log..."),
+                    StartStopLogToolStripMenuItem = Item("Start Log..."),
                     toolStripMenuItem3 = new ToolStripSeparator(),
                     printToolStripMenuItem = Item("&Print..."),
                     toolStripMenuItem1 = new ToolStripSeparator(),
@@ -71,9 +71,9 @@ namespace WELLANO.GSatMicroToolkit
                     GNSSToolStripMenuItem = Item("&GNSS",
                         turnReceiverONToolStripMenuItem = Item("Turn Receiver ON"),
                         turnReceiverOFFToolStripMenuItem = Item("Turn Receiver OFF"),
-                        hybernateToolStripMenuItem = Item("Hibernate")),
+                        hibernateToolStripMenuItem = Item("Hibernate")),
                     iridiumToolStripMenuItem = Item("&Iridium",
-                        turnTransieiverONToolStripMenuItem = Item("Turn Transceiver ON"),
+                        turnTransceiverONToolStripMenuItem = Item("Turn Transceiver ON"),
                         turnTransceiverOFFToolStripMenuItem = Item("Turn Transceiver OFF"),
                         turnRadioONToolStripMenuItem = Item("Turn Radio ON"),
                         turnRadioOFFToolStripMenuItem = Item("Turn Radio OFF"),
@@ -150,9 +150,9 @@ namespace WELLANO.GSatMicroToolkit
                 BLEEventListTab = new TabPage("Bluetooth"),
                 BatteryEventListTab = new TabPage("Battery"),
                 CacheEventListTab = new TabPage("Cache"),
-                DeviceLEDBtnsTabControl = new TabPage("LEDs"),
+                DeviceLEDBtnsTabPage = new TabPage("LEDs"),
                 AccelEventListTab = new TabPage("Accelerometer"),
-                AESEventsTabControl = new TabPage("AES"),
+                AESEventsTabPage = new TabPage("AES"),
                 GSatTrackEventListTab = new TabPage("Track")
             });
             splitContainer2.Panel1.Controls.AddRange(new Control[] { DeviceDataTabControl, label25 = Heading("Device") });
@@ -291,8 +291,8 @@ namespace WELLANO.GSatMicroToolkit
 
             CacheEventListTab.Controls.Add(CacheInfoDGV = new DataGridView());
 
-            DeviceLEDBtnsTabControl.Controls.Add(LEDInfoDGV = new DataGridView());
-            DeviceLEDBtnsTabControl.Controls.Add(tableLayoutPanel13 = Table(DockStyle.Top, 5));
+            DeviceLEDBtnsTabPage.Controls.Add(LEDInfoDGV = new DataGridView());
+            DeviceLEDBtnsTabPage.Controls.Add(tableLayoutPanel13 = Table(DockStyle.Top, 5));
             tableLayoutPanel13.Controls.AddRange(new Control[]
             {
                 powerLEDImage = Picture(Properties.Resources.powerOffLED),
@@ -302,15 +302,15 @@ namespace WELLANO.GSatMicroToolkit
                 gpsLEDImage = Picture(Properties.Resources.gpsOffLED)
             });
 
-            AccelEventListTab.Controls.Add(AccellnfoDGV = new DataGridView());
+            AccelEventListTab.Controls.Add(AccelInfoDGV = new DataGridView());
             AccelEventListTab.Controls.Add(panel9 = new Panel { Dock = DockStyle.Top, Height = 60 });
             panel9.Controls.Add(tableLayoutPanel9 = Table(DockStyle.Fill));
             Pairs(tableLayoutPanel9, 2, "Status:|Sensors:|Error:|Orientation:",
                 label69 = new Label(), AccelStatLabel = new Label(), label71 = new Label(), AccelSensorsLabel = new Label(),
                 label66 = new Label(), AccelErrorLabel = new Label(), label109 = new Label(), AccelOrientLabel = new Label());
-            tableLayoutPanel9.Controls.Add(getAccellOrientButton = new Button { Text = "Get orientation", AutoSize = true }, 0, 2);
+            tableLayoutPanel9.Controls.Add(getAccelOrientButton = new Button { Text = "Get orientation", AutoSize = true }, 0, 2);
 
-            AESEventsTabControl.Controls.Add(AESInfoDGV = new DataGridView());
+            AESEventsTabPage.Controls.Add(AESInfoDGV = new DataGridView());
             GSatTrackEventListTab.Controls.Add(GSatTrackInfoDGV = new DataGridView());
 
             // Event grids: Time, Type, Field, Value
@@ -324,7 +324,7 @@ namespace WELLANO.GSatMicroToolkit
             Grid(BatteryInfoDGV, "Time|Value 1|Value 2|Value 3|Value 4|Value 5", Column1 = new DataGridViewTextBoxColumn(), Column2 = new DataGridViewTextBoxColumn(), Column3 = new DataGridViewTextBoxColumn(), Column4 = new DataGridViewTextBoxColumn(), Column5 = new DataGridViewTextBoxColumn(), Column6 = new DataGridViewTextBoxColumn());
             Grid(CacheInfoDGV, eventColumns, dataGridViewTextBoxColumn21 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn22 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn44 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn45 = new DataGridViewTextBoxColumn());
             Grid(LEDInfoDGV, eventColumns, dataGridViewTextBoxColumn17 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn18 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn19 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn20 = new DataGridViewTextBoxColumn());
-            Grid(AccellnfoDGV, eventColumns, dataGridViewTextBoxColumn25 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn26 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn27 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn28 = new DataGridViewTextBoxColumn());
+            Grid(AccelInfoDGV, eventColumns, dataGridViewTextBoxColumn25 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn26 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn27 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn28 = new DataGridViewTextBoxColumn());
             Grid(AESInfoDGV, eventColumns, dataGridViewTextBoxColumn5 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn6 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn34 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn35 = new DataGridViewTextBoxColumn());
             Grid(GSatTrackInfoDGV, eventColumns, dataGridViewTextBoxColumn36 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn37 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn38 = new DataGridViewTextBoxColumn(), dataGridViewTextBoxColumn39 = new DataGridViewTextBoxColumn());
 
@@ -512,7 +512,7 @@ namespace WELLANO.GSatMicroToolkit
             BleConnectToolbarBtn.Click += bluetoothToolStripMenuItem_Click;
             disconnectToolStripMenuItem.Click += disconnectToolStripMenuItem_Click;
             DisconnectToolbarBtn.Click += disconnectToolStripMenuItem_Click;
-            StarStoptLogToolStripMenuItem.Click += LogToolbarBtn_Click;
+            StartStopLogToolStripMenuItem.Click += LogToolbarBtn_Click;
             LogToolbarBtn.Click += LogToolbarBtn_Click;
             loadPackageToolStripMenuItem.Click += loadPackageToolStripMenuItem_Click;
             printToolStripMenuItem.Click += printToolStripMenuItem_Click;
@@ -537,7 +537,7 @@ namespace WELLANO.GSatMicroToolkit
             logRichTextBox.KeyDown += logRichTextBox_KeyDown;
             logRichTextBox.KeyPress += logRichTextBox_KeyPress;
             MainTabControl.SelectedIndexChanged += MainTabControl_SelectedIndexChanged;
-            MessagesLogLV.DoubleClick += MessagesLV_DoubleClick;
+            MessagesLogLV.DoubleClick += MessagesLogLV_DoubleClick;
             GoogleMapLinklabel.LinkClicked += GoogleMapLinklabel_LinkClicked;
             GNSSSatsPictureBox.Paint += GNSSSatsPictureBox_Paint;
             GNSSSatsPictureBox.SizeChanged += GNSSSatsPictureBox_SizeChanged;

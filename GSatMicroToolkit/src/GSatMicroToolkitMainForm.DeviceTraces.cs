@@ -612,14 +612,14 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("INT1src") || source.Fields[idx].Name.Equals("hd") || source.Fields[idx].Name.Equals("INT2src") || source.Fields[idx].Name.Equals("INT1_THS_A") || source.Fields[idx].Name.Equals("INT2_THS_A") || source.Fields[idx].Name.Equals("CTRL_REG1_A") || source.Fields[idx].Name.Equals("CTRL_REG2_A") || source.Fields[idx].Name.Equals("CTRL_REG3_A") || source.Fields[idx].Name.Equals("CTRL_REG4_A") || source.Fields[idx].Name.Equals("CTRL_REG6_A") || source.Fields[idx].Name.Equals("STATUS_REG_A") || source.Fields[idx].Name.Equals("INT1_CFG_A") || source.Fields[idx].Name.Equals("INT1_DURATION_A") || source.Fields[idx].Name.Equals("REFERENCE_REG_A") || source.Fields[idx].Name.Equals("minPower")))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("mx") || source.Fields[idx].Name.Equals("my")))
                     {
@@ -645,7 +645,7 @@ namespace WELLANO.GSatMicroToolkit
                         {
                             row[(dgv_row + 3)] = source.Fields[idx].Value + " gauss";
                         }
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("mz"))
                     {
@@ -670,7 +670,7 @@ namespace WELLANO.GSatMicroToolkit
                         {
                             row[(dgv_row + 3)] = source.Fields[idx].Value + " gauss";
                         }
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("ax") || source.Fields[idx].Name.Equals("ay") || source.Fields[idx].Name.Equals("az")))
                     {
@@ -695,7 +695,7 @@ namespace WELLANO.GSatMicroToolkit
                         {
                             row[(dgv_row + 3)] = source.Fields[idx].Value + " G";
                         }
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("immediateTX"))
                     {
@@ -703,14 +703,14 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
 
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Contains("pendingTX"))
                     {
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name; 
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
 
                 }
@@ -733,7 +733,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelSensorsLabel.Text = source.Fields[idx].Value.ToString();
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
 
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("or")))
@@ -743,7 +743,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         // "or" is shown as received on the orientation label.
                         staticForm.AccelOrientLabel.Text = source.Fields[idx].Value.ToString();
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
 
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("accel")))
@@ -752,7 +752,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelStatLabel.Text = source.Fields[idx].Value.ToString();
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && (source.Fields[idx].Name.Equals("mag")))
                     {
@@ -762,7 +762,7 @@ namespace WELLANO.GSatMicroToolkit
                         // "mag" writes to the same label as "accel", so the label shows whichever
                         // of the two comes later in the message.
                         staticForm.AccelStatLabel.Text = source.Fields[idx].Value.ToString();
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
                 }
             }
@@ -786,7 +786,7 @@ namespace WELLANO.GSatMicroToolkit
                         // Errors from subclass "E" and from messages without a subclass share one
                         // error label.
                         staticForm.AccelErrorLabel.Text = source.Fields[idx].Value.ToString();
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
 
 
@@ -815,7 +815,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         staticForm.AccelErrorLabel.Text = source.Fields[idx].Value.ToString();
-                        staticForm.AccellnfoDGV.Rows.Add(row);
+                        staticForm.AccelInfoDGV.Rows.Add(row);
                     }
 
                 }

@@ -70,7 +70,7 @@ namespace WELLANO.GSatMicroToolkit
         }
 
 
-        private void MessagesLV_DoubleClick(object sender, EventArgs e)
+        private void MessagesLogLV_DoubleClick(object sender, EventArgs e)
         {
             if (this.MessagesLogLV.Items.Count > 0)
             {
@@ -219,7 +219,7 @@ namespace WELLANO.GSatMicroToolkit
                 // IsLogStarted is already true here, so the button shows the log_off image and
                 // "Stop Log...".
                 this.LogToolbarBtn.Image = IsLogStarted ? Resources.log_off : Resources.log_on;
-                this.StarStoptLogToolStripMenuItem.Text = IsLogStarted ? "Stop Log..." : "Start Log...";
+                this.StartStopLogToolStripMenuItem.Text = IsLogStarted ? "Stop Log..." : "Start Log...";
                 // save settings
                 Settings.Default.LogFileName = startLogDialog.LogFileName;
                 Settings.Default.IsLogToAppend = startLogDialog.LogAppend;
@@ -281,7 +281,7 @@ namespace WELLANO.GSatMicroToolkit
                 _logWriter = null;
             }
             this.LogToolbarBtn.Image = IsLogStarted ? Resources.log_off : Resources.log_on;
-            this.StarStoptLogToolStripMenuItem.Text = IsLogStarted ? "Stop Log..." : "Start Log...";
+            this.StartStopLogToolStripMenuItem.Text = IsLogStarted ? "Stop Log..." : "Start Log...";
             logToolStripStatusLabel.Text = string.Empty;
             logToolStripStatusLabel.Visible = false;
         }
@@ -579,7 +579,7 @@ namespace WELLANO.GSatMicroToolkit
         /// <param name="lat">Latitude of location</param>
         /// <param name="lon">Longitude of location</param>
         /// <returns>URL for Google Maps navigating to the specified location</returns>
-        private string OpenGoogleMapsUrl(double lat, double lon)
+        private string GetGoogleMapsUrl(double lat, double lon)
         {
             // _formatInfo controls the decimal separator so the coordinates use a dot in the query
             // string. Five decimals is about 1 m of latitude.
@@ -588,7 +588,7 @@ namespace WELLANO.GSatMicroToolkit
 
         private void GoogleMapLinklabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start(this.OpenGoogleMapsUrl(this._currLatitude, this._curLongitude));
+            Process.Start(this.GetGoogleMapsUrl(this._currLatitude, this._currLongitude));
         }
 
         #endregion

@@ -556,7 +556,7 @@ namespace WELLANO.GSatMicroToolkit
        int.TryParse(s, out value);
        int minimum = 0;
        int maximum = 0;
-       this.getParamsDefailt(paramIndex, ref minimum, ref maximum);
+       this.getParamsRange(paramIndex, ref minimum, ref maximum);
        string str;
        if (control is TextBox)
        {
@@ -585,7 +585,7 @@ namespace WELLANO.GSatMicroToolkit
      /// <summary>
      /// Reads the parameter's "min,max" entry of GSatMicroCmdsRanges.
      /// </summary>
-     private void getParamsDefailt(int index, ref int minimum, ref int maximum)
+     private void getParamsRange(int index, ref int minimum, ref int maximum)
      {
        string[] range = GSatMicroToolkitMainForm.GSatMicroCmdsRanges[index].Split(',');
        minimum = int.Parse(range[0]);

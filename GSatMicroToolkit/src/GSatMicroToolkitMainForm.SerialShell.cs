@@ -680,7 +680,7 @@ namespace WELLANO.GSatMicroToolkit
         {
             // The caret is moved later through BeginInvoke, because the combo box sets its own
             // selection after this event, which would override a direct call.
-            if (IsHandleCreated) BeginInvoke(new MyDelegate(CommandSetCaretAtEnd));
+            if (IsHandleCreated) BeginInvoke(new SetCaretDelegate(CommandSetCaretAtEnd));
         }
 
         /// <summary>

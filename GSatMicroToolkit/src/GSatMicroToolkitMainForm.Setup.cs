@@ -708,7 +708,7 @@ namespace WELLANO.GSatMicroToolkit
                 else
                 {
                     recentFileCommand.Visible = true;
-                    recentFileCommand.Text = AbreviateFilename(recentFilenames[i], 35);
+                    recentFileCommand.Text = AbbreviateFilename(recentFilenames[i], 35);
                     // ReSharper disable once BitwiseOperatorOnEnumWithoutFlags
                     recentFileCommand.ShortcutKeys = Keys.Control | (Keys.D1 + i);
                     // The placeholder submenu is hidden as soon as at least one recent file
@@ -724,7 +724,7 @@ namespace WELLANO.GSatMicroToolkit
         /// the total stays within length, replacing the rest with "...". For example,
         /// "C:\a\b\c\file.pkg" with a generous length comes out unchanged.
         /// </summary>
-        public string AbreviateFilename(string filename, int length)
+        public string AbbreviateFilename(string filename, int length)
         {
             string[] parts = filename.Split('\\');
 

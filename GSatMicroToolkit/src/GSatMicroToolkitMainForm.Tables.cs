@@ -536,7 +536,7 @@ namespace WELLANO.GSatMicroToolkit
 
         private delegate void AppendTextDelegate(string text);
         private delegate void BaudDelegate();
-        private delegate void MyDelegate();
+        private delegate void SetCaretDelegate();
         private delegate void ParseTraceDataDelegate(string text);
         private delegate void ProgressDelegate(int percent);
 

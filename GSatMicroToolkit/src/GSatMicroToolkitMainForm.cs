@@ -274,7 +274,7 @@ namespace WELLANO.GSatMicroToolkit
 
         // Current Latitude and Longitude
         private double _currLatitude;
-        private double _curLongitude;
+        private double _currLongitude;
 
         private DataTable paramsStorage;
 
@@ -305,7 +305,7 @@ namespace WELLANO.GSatMicroToolkit
         private ToolStripMenuItem repeatLoadDirectoryToolStripMenuItem;
         private ToolStripMenuItem retrieveFileToolStripMenuItem;
         private ToolStripMenuItem cancelSendToolStripMenuItem;
-        private ToolStripMenuItem StarStoptLogToolStripMenuItem;
+        private ToolStripMenuItem StartStopLogToolStripMenuItem;
         private ToolStripSeparator toolStripMenuItem1;
         private ToolStripMenuItem exitToolStripMenuItem;
         private ToolStripSeparator toolStripSeparator2;
@@ -521,9 +521,9 @@ namespace WELLANO.GSatMicroToolkit
         private Label BatteryRCompLabel;
         private Label label4;
         private TabPage CacheEventListTab;
-        private TabPage DeviceLEDBtnsTabControl;
+        private TabPage DeviceLEDBtnsTabPage;
         private TabPage AccelEventListTab;
-        protected internal DataGridView AccellnfoDGV;
+        protected internal DataGridView AccelInfoDGV;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn25;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn26;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn27;
@@ -548,7 +548,7 @@ namespace WELLANO.GSatMicroToolkit
         private TableLayoutPanel tableLayoutPanel8;
         private Label AutorunLastMsgLabel;
         private Label label67;
-        private TabPage AESEventsTabControl;
+        private TabPage AESEventsTabPage;
         protected internal DataGridView AESInfoDGV;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn5;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn6;
@@ -772,7 +772,7 @@ namespace WELLANO.GSatMicroToolkit
         private ToolStripMenuItem turnReceiverONToolStripMenuItem;
         private ToolStripMenuItem turnReceiverOFFToolStripMenuItem;
         private ToolStripMenuItem iridiumToolStripMenuItem;
-        private ToolStripMenuItem turnTransieiverONToolStripMenuItem;
+        private ToolStripMenuItem turnTransceiverONToolStripMenuItem;
         private ToolStripMenuItem turnTransceiverOFFToolStripMenuItem;
         private ToolStripMenuItem testToolStripMenuItem;
         private ToolStripMenuItem peripheralsToolStripMenuItem;
@@ -789,7 +789,7 @@ namespace WELLANO.GSatMicroToolkit
         private ToolStripMenuItem turnCompassOFFToolStripMenuItem;
         private Label AccelOrientLabel;
         private Label label109;
-        private Button getAccellOrientButton;
+        private Button getAccelOrientButton;
         private ToolStripMenuItem toolStripMenuItem7;
         private ToolStripMenuItem toolStripMenuItem8;
         private ToolStripMenuItem toolStripMenuItem9;
@@ -845,7 +845,7 @@ namespace WELLANO.GSatMicroToolkit
         private Label label104;
         private Timer connDisconnectTimer;
         private Timer fwUploadDebounceTimer;
-        private ToolStripMenuItem hybernateToolStripMenuItem;
+        private ToolStripMenuItem hibernateToolStripMenuItem;
         private Label label105;
         private PictureBox SimulatedSatsPictureBox;
         private PictureBox pictureBox7;

@@ -20,9 +20,9 @@ namespace WELLANO.GSatMicroToolkit
         private Button okBtn;
         private Button cancelBtn;
         public Label FileNameLabel;
-        public CheckBox AppentContentCheckBox;
+        public CheckBox AppendContentCheckBox;
         public CheckBox AddTimestampCheckBox;
-        public CheckBox WriteExistingConentCheckBox;
+        public CheckBox WriteExistingContentCheckBox;
 
         public StartLogSettings()
         {
@@ -38,8 +38,8 @@ namespace WELLANO.GSatMicroToolkit
 
         public bool LogSaveHistory
         {
-            get { return WriteExistingConentCheckBox.Checked; }
-            set { WriteExistingConentCheckBox.Checked = value; }
+            get { return WriteExistingContentCheckBox.Checked; }
+            set { WriteExistingContentCheckBox.Checked = value; }
         }
 
         private string _logFileName;
@@ -58,8 +58,8 @@ namespace WELLANO.GSatMicroToolkit
 
         public bool LogAppend
         {
-            get { return AppentContentCheckBox.Checked; }
-            set { AppentContentCheckBox.Checked = value; }
+            get { return AppendContentCheckBox.Checked; }
+            set { AppendContentCheckBox.Checked = value; }
         }
 
         public bool LogTimestamp
@@ -125,10 +125,10 @@ namespace WELLANO.GSatMicroToolkit
         {
             GroupBox2 = new GroupBox();
             FileNameLabel = new Label();
-            AppentContentCheckBox = new CheckBox();
+            AppendContentCheckBox = new CheckBox();
             label1 = new Label();
             AddTimestampCheckBox = new CheckBox();
-            WriteExistingConentCheckBox = new CheckBox();
+            WriteExistingContentCheckBox = new CheckBox();
             createLogFileBtn = new Button();
             dialogTableLayoutPanel = new TableLayoutPanel();
             okBtn = new Button();
@@ -140,10 +140,10 @@ namespace WELLANO.GSatMicroToolkit
             // GroupBox2
             // 
             GroupBox2.Controls.Add(FileNameLabel);
-            GroupBox2.Controls.Add(AppentContentCheckBox);
+            GroupBox2.Controls.Add(AppendContentCheckBox);
             GroupBox2.Controls.Add(label1);
             GroupBox2.Controls.Add(AddTimestampCheckBox);
-            GroupBox2.Controls.Add(WriteExistingConentCheckBox);
+            GroupBox2.Controls.Add(WriteExistingContentCheckBox);
             GroupBox2.Controls.Add(createLogFileBtn);
             GroupBox2.Location = new Point(12, 12);
             GroupBox2.Name = "GroupBox2";
@@ -161,15 +161,15 @@ namespace WELLANO.GSatMicroToolkit
             FileNameLabel.TabIndex = 1;
             FileNameLabel.TextAlign = ContentAlignment.MiddleLeft;
             // 
-            // AppentContentCheckBox
+            // AppendContentCheckBox
             // 
-            AppentContentCheckBox.AutoSize = true;
-            AppentContentCheckBox.Location = new Point(10, 78);
-            AppentContentCheckBox.Name = "AppentContentCheckBox";
-            AppentContentCheckBox.Size = new Size(192, 17);
-            AppentContentCheckBox.TabIndex = 3;
-            AppentContentCheckBox.Text = "Append content if file already exists";
-            AppentContentCheckBox.UseVisualStyleBackColor = true;
+            AppendContentCheckBox.AutoSize = true;
+            AppendContentCheckBox.Location = new Point(10, 78);
+            AppendContentCheckBox.Name = "AppendContentCheckBox";
+            AppendContentCheckBox.Size = new Size(192, 17);
+            AppendContentCheckBox.TabIndex = 3;
+            AppendContentCheckBox.Text = "Append content if file already exists";
+            AppendContentCheckBox.UseVisualStyleBackColor = true;
             // 
             // label1
             // 
@@ -190,15 +190,15 @@ namespace WELLANO.GSatMicroToolkit
             AddTimestampCheckBox.Text = "Add timestamp to each line";
             AddTimestampCheckBox.UseVisualStyleBackColor = true;
             // 
-            // WriteExistingConentCheckBox
+            // WriteExistingContentCheckBox
             // 
-            WriteExistingConentCheckBox.AutoSize = true;
-            WriteExistingConentCheckBox.Location = new Point(10, 55);
-            WriteExistingConentCheckBox.Name = "WriteExistingConentCheckBox";
-            WriteExistingConentCheckBox.Size = new Size(152, 17);
-            WriteExistingConentCheckBox.TabIndex = 4;
-            WriteExistingConentCheckBox.Text = "Write existing shell content";
-            WriteExistingConentCheckBox.UseVisualStyleBackColor = true;
+            WriteExistingContentCheckBox.AutoSize = true;
+            WriteExistingContentCheckBox.Location = new Point(10, 55);
+            WriteExistingContentCheckBox.Name = "WriteExistingContentCheckBox";
+            WriteExistingContentCheckBox.Size = new Size(152, 17);
+            WriteExistingContentCheckBox.TabIndex = 4;
+            WriteExistingContentCheckBox.Text = "Write existing shell content";
+            WriteExistingContentCheckBox.UseVisualStyleBackColor = true;
             // 
             // createLogFileBtn
             // 

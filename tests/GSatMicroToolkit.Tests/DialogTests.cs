@@ -123,7 +123,7 @@ namespace GSatMicroToolkit.Tests
             {
                 using (var form = Ui.NewForm())
                 {
-                    Assert.Equal("http://maps.google.com/?t=h&q=47.50000,-8.25000", Ui.Call(form, "OpenGoogleMapsUrl", 47.5, -8.25));
+                    Assert.Equal("http://maps.google.com/?t=h&q=47.50000,-8.25000", Ui.Call(form, "GetGoogleMapsUrl", 47.5, -8.25));
                     form.Close();
                 }
             }

@@ -86,7 +86,7 @@ namespace GSatMicroToolkit.Tests
             nonprintable.PerformClick();
             Assert.True(nonprintable.Checked);
             Assert.True(Ui.Get<bool>(form, "_showNonprintables"));
-            Assert.Equal("Start Log...", Ui.Get<ToolStripMenuItem>(form, "StarStoptLogToolStripMenuItem").Text);
+            Assert.Equal("Start Log...", Ui.Get<ToolStripMenuItem>(form, "StartStopLogToolStripMenuItem").Text);
 
             Ui.Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").PerformClick();
             Ui.Pump();

@@ -63,7 +63,7 @@ namespace GSatMicroToolkit.Tests
         [InlineData("IO:T wk_reason=3", "IOInfoDGV", 1, "GPIOWakeupResLabel", "RTC")]
         [InlineData("M:I gs_version=3.2.0, init=settings", "MainInfoDGV", 2, "MainInfoInitLabel", "Settings")]
         [InlineData("U: \"autorun.lua: report sent\"", "MainInfoDGV", 0, "AutorunLastMsgLabel", "autorun.lua: report sent")]
-        [InlineData("A: err=i2c_timeout", "AccellnfoDGV", 1, "AccelErrorLabel", "i2c_timeout")]
+        [InlineData("A: err=i2c_timeout", "AccelInfoDGV", 1, "AccelErrorLabel", "i2c_timeout")]
         [InlineData("I:T signal=4, mt=1", "IridiumInfoDGV", 2, "mtStatusLabel", "SBD message successfully received from the GSS")]
         [InlineData("GS:DCM aes_ccm=ok, seq=4, len=32", "GSatTrackInfoDGV", 2, null, null)]
         [InlineData("GS:EP pos_enc=1a2b, seq=4", "GSatTrackInfoDGV", 1, null, null)]
@@ -109,7 +109,7 @@ namespace GSatMicroToolkit.Tests
                     shown = dialog.Controls.OfType<TextBox>().Single().Text;
                     dialog.Close();
                     return true;
-                }, () => Ui.Call(form, "MessagesLV_DoubleClick", log, EventArgs.Empty));
+                }, () => Ui.Call(form, "MessagesLogLV_DoubleClick", log, EventArgs.Empty));
                 Assert.Equal("Hello, base", shown);
                 form.Close();
             }
@@ -121,7 +121,7 @@ namespace GSatMicroToolkit.Tests
             using (var form = Dashboard())
             {
                 Ui.Call(form, "ParseTraceData", "A:T mx=-550, ax=-8192");
-                var rows = Ui.Get<DataGridView>(form, "AccellnfoDGV").Rows;
+                var rows = Ui.Get<DataGridView>(form, "AccelInfoDGV").Rows;
                 Assert.Equal(new object[] { (-0.5).ToString() + " gauss", (-0.5).ToString() + " G" }, new[] { 0, 1 }.Select(i => rows[i].Cells[3].Value));
                 form.Close();
             }
