@@ -15,10 +15,10 @@ namespace WELLANO.Shared
 
 		public ushort ComputeChecksum(byte[] bytes, int start, int length)
 		{
-			ushort base1 = _initialValue;
+			ushort crc = _initialValue;
 			for (int i = start; i < start + length; ++i)
-				base1 = (ushort)((base1 << 8) ^ _table[(base1 >> 8) ^ (0xff & bytes[i])]);
-			return base1;
+				crc = (ushort)((crc << 8) ^ _table[(crc >> 8) ^ (0xff & bytes[i])]);
+			return crc;
 		}
 
 		public ushort ComputeChecksum(byte[] bytes)
@@ -34,21 +34,21 @@ namespace WELLANO.Shared
 		public CRC(InitialCrcValue initialValue)
 		{
 			this._initialValue = (ushort)initialValue;
-			for (int index1 = 0; index1 < this._table.Length; ++index1)
+			for (int index = 0; index < this._table.Length; ++index)
 			{
-				ushort num1 = 0;
-				ushort num2 = (ushort)(index1 << 8);
-				for (int index2 = 0; index2 < 8; ++index2)
+				ushort crc = 0;
+				ushort data = (ushort)(index << 8);
+				for (int bit = 0; bit < 8; ++bit)
 				{
 					// 32768 tests bit 15 of the CRC XORed with the data bits still to be
 					// processed.
-					if ((((int)num1 ^ (int)num2) & 32768) != 0)
-						num1 = (ushort)((int)num1 << 1 ^ 4129);
+					if (((crc ^ data) & 32768) != 0)
+						crc = (ushort)(crc << 1 ^ _poly);
 					else
-						num1 <<= 1;
-					num2 <<= 1;
+						crc <<= 1;
+					data <<= 1;
 				}
-				this._table[index1] = num1;
+				this._table[index] = crc;
 			}
 		}
 	}

@@ -7,31 +7,25 @@ namespace WELLANO.Shared
 	{
 		public static string HexToString(string hexString)
 		{
-			int currentCharacter = 0;
-			int lengthOfString = 0;
-			byte[] tempBArray;
-			int test = 2;
+			int digit = 2;
 
 			// The first two characters are skipped, so "0x414243" gives three bytes; an odd
 			// remainder drops the last digit.
-			tempBArray = new byte[(hexString.Length - test) / 2];
+			byte[] bytes = new byte[(hexString.Length - digit) / 2];
 
-			lengthOfString = tempBArray.Length;
-			currentCharacter = 0;
-
-			for (; currentCharacter < lengthOfString; currentCharacter++)
+			for (int i = 0; i < bytes.Length; i++)
 			{
 				// Each pair of hex digits becomes one byte, high nibble first; a non-hex character
 				// throws FormatException.
-				tempBArray[currentCharacter] = (byte)(
-				  (int.Parse(hexString[test].ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture) << 4)
-				  | int.Parse(hexString[test + 1].ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
+				bytes[i] = (byte)(
+				  (int.Parse(hexString[digit].ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture) << 4)
+				  | int.Parse(hexString[digit + 1].ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
 
-				test = test + 2;
+				digit = digit + 2;
 			}
 
 			//return string representation
-			return Encoding.Default.GetString(tempBArray);
+			return Encoding.Default.GetString(bytes);
 		}
 	}
 }
