@@ -105,12 +105,11 @@ namespace WELLANO.GSatMicroToolkit
         {
             var lat = latitude*Math.PI/180;
             var lon = longitude*-Math.PI/180;
-            var alt = altitude;
             var rad = radius;
 
             // Create the eye vector (M), the one from the observer to the Earth's center.
             var cosp = Math.Abs(Math.Cos(lat));
-            var s = alt + rad;
+            var s = altitude + rad;
             Vector m;
             m.mx = s*Math.Cos(lon)*cosp;
             m.my = s*Math.Sin(lon)*cosp;
@@ -151,11 +150,11 @@ namespace WELLANO.GSatMicroToolkit
             // Pixel offsets become -1..1 around the centre. For size 200, xres = 100, so x = 0
             // gives py = 1 and x = 100 gives py = 0.
             var xres = size >> 1;
-            var widt = inmap.Width >> 1;
-            var hegt = inmap.Height >> 1;
+            var halfWidth = inmap.Width >> 1;
+            var halfHeight = inmap.Height >> 1;
             // Longitude in -π..π maps onto 0..width, and latitude in -π/2..π/2 maps onto
             // 0..height. For a 360-pixel-wide map, atan2 = 0 lands on column 180.
-            var wradi = widt/Math.PI;
+            var wradi = halfWidth/Math.PI;
             var hradi = inmap.Height/Math.PI;
             var radius2 = rad*rad;
 
@@ -194,8 +193,8 @@ namespace WELLANO.GSatMicroToolkit
                     // about zero.
                     var minP = B - P < 0.000001 ? B + P : B - P;
 
-                    var imgx = (int) (widt - (wradi)*Math.Atan2(minP*n.my + m.my, minP*n.mx + m.mx));
-                    var imgy = (int) (hegt + hradi*Math.Asin((minP*n.mz + m.mz)/rad));
+                    var imgx = (int) (halfWidth - (wradi)*Math.Atan2(minP*n.my + m.my, minP*n.mx + m.mx));
+                    var imgy = (int) (halfHeight + hradi*Math.Asin((minP*n.mz + m.mz)/rad));
                     // x selects the row and y the column, which matches the px/py roles above.
                     outmap.SetPixel(y, x, inmap.GetPixel(imgx, imgy));
                 }
