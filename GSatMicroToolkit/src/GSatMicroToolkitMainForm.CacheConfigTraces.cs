@@ -75,23 +75,22 @@ namespace WELLANO.GSatMicroToolkit
                         //GSC id=0, term=1, msg="Done in 340 ms"
                         if (staticForm.MTMessagesLV.Items.Count > 0)
                         {
-                            for (int i1 = 0; i1 < staticForm.MTMessagesLV.Items.Count; i1++)
+                            for (int itemIdx = 0; itemIdx < staticForm.MTMessagesLV.Items.Count; itemIdx++)
                             {
                                 // List items are matched on the id column, with both sides
                                 // trimmed.
-                                if (staticForm.MTMessagesLV.Items[i1].SubItems[1].Text.Trim().Equals(source.Fields[0].Value.ToString().Trim()))
+                                if (staticForm.MTMessagesLV.Items[itemIdx].SubItems[1].Text.Trim().Equals(source.Fields[0].Value.ToString().Trim()))
                                 {
                                     // The msg text fills column 3. The bin text fills column 2 in
                                     // the bin branch.
-                                    staticForm.MTMessagesLV.Items[i1].SubItems[3].Text = source.Fields[2].Value.ToString();
+                                    staticForm.MTMessagesLV.Items[itemIdx].SubItems[3].Text = source.Fields[2].Value.ToString();
                                     // Once both the bin and msg columns are filled, the message is
                                     // removed by id. If the id does not parse, TryParse leaves it
                                     // at 0.
-                                    if (!staticForm.MTMessagesLV.Items[i1].SubItems[2].Text.Trim().Equals(string.Empty))
+                                    if (!staticForm.MTMessagesLV.Items[itemIdx].SubItems[2].Text.Trim().Equals(string.Empty))
                                     {
-                                        int index = 0;
-                                        int.TryParse(source.Fields[0].Value.ToString(), out index);
-                                        staticForm.removeMTMsg(index);
+                                        int.TryParse(source.Fields[0].Value.ToString(), out int messageId);
+                                        staticForm.removeMTMsg(messageId);
                                     }
                                     // Returning here skips the cache table rows added below for
                                     // this trace.
@@ -127,16 +126,15 @@ namespace WELLANO.GSatMicroToolkit
                         //GSC id=0, term=2, bin="8100000abc0000ac02ab001f0300064c"
                         if (staticForm.MTMessagesLV.Items.Count > 0)
                         {
-                            for (int i1 = 0; i1 < staticForm.MTMessagesLV.Items.Count; i1++)
+                            for (int itemIdx = 0; itemIdx < staticForm.MTMessagesLV.Items.Count; itemIdx++)
                             {
-                                if (staticForm.MTMessagesLV.Items[i1].SubItems[1].Text.Trim().Equals(source.Fields[0].Value.ToString().Trim()))
+                                if (staticForm.MTMessagesLV.Items[itemIdx].SubItems[1].Text.Trim().Equals(source.Fields[0].Value.ToString().Trim()))
                                 {
-                                    staticForm.MTMessagesLV.Items[i1].SubItems[2].Text = source.Fields[2].Value.ToString();
-                                    if (!staticForm.MTMessagesLV.Items[i1].SubItems[3].Text.Trim().Equals(string.Empty))
+                                    staticForm.MTMessagesLV.Items[itemIdx].SubItems[2].Text = source.Fields[2].Value.ToString();
+                                    if (!staticForm.MTMessagesLV.Items[itemIdx].SubItems[3].Text.Trim().Equals(string.Empty))
                                     {
-                                        int index = 0;
-                                        int.TryParse(source.Fields[0].Value.ToString(), out index);
-                                        staticForm.removeMTMsg(index);
+                                        int.TryParse(source.Fields[0].Value.ToString(), out int messageId);
+                                        staticForm.removeMTMsg(messageId);
                                     }
                                     return;
                                 }
@@ -149,7 +147,7 @@ namespace WELLANO.GSatMicroToolkit
                             item.SubItems.Add(source.Fields[0].Value.ToString());
                             item.SubItems.Add(bin.ToString());
                             // The msg column shows the hex payload converted to text.
-                            item.SubItems.Add(CommonUtilities.HexToString((string)new StringConverter().ConvertFromString(bin.ToString())).ToString());
+                            item.SubItems.Add(CommonUtilities.HexToString((string)new StringConverter().ConvertFromString(bin.ToString())));
                             staticForm.MTMessagesLV.Items.Add(item);
                         }
                         else
@@ -159,7 +157,7 @@ namespace WELLANO.GSatMicroToolkit
                             item.Tag = bin;
                             item.SubItems.Add(source.Fields[0].Value.ToString());
                             item.SubItems.Add(bin.ToString());
-                            item.SubItems.Add(CommonUtilities.HexToString((string)new StringConverter().ConvertFromString(bin.ToString())).ToString());
+                            item.SubItems.Add(CommonUtilities.HexToString((string)new StringConverter().ConvertFromString(bin.ToString())));
                             staticForm.MTMessagesLV.Items.Add(item);
                         }
                     }
@@ -225,11 +223,11 @@ namespace WELLANO.GSatMicroToolkit
         /// Only direct children of tableLayoutPanel10 are searched. Null is returned when no
         /// control has that name.
         /// </summary>
-        private static Control GetControlByName(string Name)
+        private static Control GetControlByName(string name)
         {
             foreach (Control control in staticForm.tableLayoutPanel10.Controls)
             {
-                if (control.Name == Name)
+                if (control.Name == name)
                 {
                     return control;
                 }

@@ -23,13 +23,12 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
                 // The row has Fields.Length + 3 slots, but only slots 0 to 3 are filled: time,
                 // subclass description, field name and value. With one field the array has 4
                 // slots, so slot 3 still fits. With no fields the loop never runs and no row is
                 // added.
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -67,9 +66,8 @@ namespace WELLANO.GSatMicroToolkit
                 // Variables definition
                 //
 
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -100,9 +98,8 @@ namespace WELLANO.GSatMicroToolkit
                 // Variables definition
                 //
 
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -134,9 +131,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -272,10 +268,10 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
                         // The label shows the field name itself rather than a description.
-                        staticForm.GPIOPowerLabel.Text = (source.Fields[idx].Name);
+                        staticForm.GPIOPowerLabel.Text = source.Fields[idx].Name;
                         // Times are shown as the raw value with "ms." appended; no unit conversion
                         // is done.
-                        staticForm.GPIOPowerTimeLabel.Text = (source.Fields[idx].Value.ToString() + "ms.");
+                        staticForm.GPIOPowerTimeLabel.Text = source.Fields[idx].Value.ToString() + "ms.";
                         staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("chk_btn_down"))
@@ -283,7 +279,7 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
-                        staticForm.GPIOCheckInTimeLabel.Text = (source.Fields[idx].Value.ToString() + "ms.");
+                        staticForm.GPIOCheckInTimeLabel.Text = source.Fields[idx].Value.ToString() + "ms.";
                         staticForm.IOInfoDGV.Rows.Add(row);
                     }
                     else if ((source.Fields[idx].Name != null) && source.Fields[idx].Name.Equals("cfg_btn_down"))
@@ -291,8 +287,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
-                        staticForm.GPIOConfigLabel.Text = (source.Fields[idx].Name);
-                        staticForm.GPIOConfigTimeLabel.Text = (source.Fields[idx].Value.ToString() + "ms.");
+                        staticForm.GPIOConfigLabel.Text = source.Fields[idx].Name;
+                        staticForm.GPIOConfigTimeLabel.Text = source.Fields[idx].Value.ToString() + "ms.";
                         staticForm.IOInfoDGV.Rows.Add(row);
                     }
                 }
@@ -311,9 +307,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -334,9 +329,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -391,11 +385,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
-                // temp_str is assigned only in the "error" branch and is used right away there.
-                string temp_str;
+                object[] row = new object[source.Fields.Length + 3];
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
                 {
@@ -462,9 +453,8 @@ namespace WELLANO.GSatMicroToolkit
                         row[(dgv_row + 1)] = TraceSubclassesDescriptions[source.Subclass];
                         row[(dgv_row + 2)] = source.Fields[idx].Name;
                         row[(dgv_row + 3)] = source.Fields[idx].Value;
-                        temp_str = source.Fields[idx].Value.ToString();
                         // "filesystem" is the only error string that is recognised.
-                        switch (temp_str)
+                        switch (source.Fields[idx].Value.ToString())
                         {
                             case ("filesystem"):
                             {
@@ -487,9 +477,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 //
@@ -557,9 +546,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -600,9 +588,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -628,18 +615,17 @@ namespace WELLANO.GSatMicroToolkit
 
                         Int32 conv_value = 1100;
                         Int32 dec_num = 4;
-                        string temp_m = source.Fields[idx].Value.ToString();
-                        double temp_mx_my_mz = 0;
-                        Double.TryParse(temp_m, out temp_mx_my_mz);
+                        double temp_mx_my = 0;
+                        Double.TryParse(source.Fields[idx].Value.ToString(), out temp_mx_my);
 
                         // Every value that parses is scaled, negative ones too. Zero and
                         // unparseable values stay as the raw text, because TryParse leaves the
                         // value at 0 on failure.
-                        if (temp_mx_my_mz != 0)
+                        if (temp_mx_my != 0)
                         {
                             // Raw counts are divided by 1100 and rounded to 4 decimals, for
                             // example 550 becomes 0.5 gauss and 1650 becomes 1.5 gauss.
-                            row[(dgv_row + 3)] = Math.Round(temp_mx_my_mz / conv_value, dec_num) + " gauss";
+                            row[(dgv_row + 3)] = Math.Round(temp_mx_my / conv_value, dec_num) + " gauss";
                         }
                         else
                         {
@@ -654,9 +640,8 @@ namespace WELLANO.GSatMicroToolkit
 
                         Int32 conv_value = 980; 
                         Int32 dec_num = 4;
-                        string temp_m = source.Fields[idx].Value.ToString();
                         double temp_mz = 0;
-                        Double.TryParse(temp_m, out temp_mz);
+                        Double.TryParse(source.Fields[idx].Value.ToString(), out temp_mz);
 
                         // As with x and y, a value that is zero or unparseable is shown as the
                         // raw text.
@@ -679,9 +664,8 @@ namespace WELLANO.GSatMicroToolkit
 
                         Int32 conv_value = 16384;
                         Int32 dec_num = 4;
-                        string temp_a = source.Fields[idx].Value.ToString();
                         double temp_ax_ay_az = 0;
-                        Double.TryParse(temp_a, out temp_ax_ay_az);
+                        Double.TryParse(source.Fields[idx].Value.ToString(), out temp_ax_ay_az);
 
                         // Zero and unparseable readings are shown unscaled, followed by the
                         // unit.
@@ -720,9 +704,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -771,9 +754,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)
@@ -800,9 +782,8 @@ namespace WELLANO.GSatMicroToolkit
                 //
                 // Variables definition
                 //
-                int added_rows = 1;
                 int dgv_row = 0;
-                object[] row = new object[(source.Fields.Length + added_rows + 2)];
+                object[] row = new object[source.Fields.Length + 3];
 
                 row[dgv_row] = DateTime.Now.ToLongTimeString();
                 for (int idx = 0; idx < source.Fields.Length; idx++)

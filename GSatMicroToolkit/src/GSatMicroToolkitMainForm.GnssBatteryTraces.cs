@@ -42,7 +42,7 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if (source.Fields[index].Name != null)
                     {
-                        fieldsDictionary.Add(source.Fields[index].Name.ToString(), source.Fields[index].Value.ToString());
+                        fieldsDictionary.Add(source.Fields[index].Name, source.Fields[index].Value.ToString());
                     }
                 }
 
@@ -97,7 +97,7 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if (source.Fields[index].Name != null)
                     {
-                        fieldsDictionary.Add(source.Fields[index].Name.ToString(), source.Fields[index].Value.ToString());
+                        fieldsDictionary.Add(source.Fields[index].Name, source.Fields[index].Value.ToString());
                     }
                 }
 
@@ -715,7 +715,7 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if (source.Fields[index].Name != null)
                     {
-                        fieldsDictionary.Add(source.Fields[index].Name.ToString(), source.Fields[index].Value.ToString());
+                        fieldsDictionary.Add(source.Fields[index].Name, source.Fields[index].Value.ToString());
                     }
                 }
 

@@ -31,13 +31,13 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("buf")) // Iridium has received message
                     {
-                        ListViewItem l = new ListViewItem(DateTime.Now.ToLongTimeString());
-                        l.Tag = source;
-                        l.SubItems.Add(source.Subclass);
-                        l.SubItems.Add(source.Fields[i].Value.ToString());
-                        l.SubItems.Add(CommonUtilities.HexToString(
+                        ListViewItem item = new ListViewItem(DateTime.Now.ToLongTimeString());
+                        item.Tag = source;
+                        item.SubItems.Add(source.Subclass);
+                        item.SubItems.Add(source.Fields[i].Value.ToString());
+                        item.SubItems.Add(CommonUtilities.HexToString(
                             (string)new StringConverter().ConvertFromString(source.Fields[i].Value.ToString())));
-                        staticForm.MessagesLogLV.Items.Add(l);
+                        staticForm.MessagesLogLV.Items.Add(item);
                     }
                     else if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("err"))
                     {
@@ -62,15 +62,15 @@ namespace WELLANO.GSatMicroToolkit
                             object cvalue = source.Fields[i].Value;
                             row[currRow + 3] = cvalue;
 
-                            ListViewItem l = new ListViewItem(DateTime.Now.ToLongTimeString());
-                            l.Tag = cvalue;
-                            l.SubItems.Add(source.Subclass);
-                            l.SubItems.Add(cvalue.ToString());
+                            ListViewItem item = new ListViewItem(DateTime.Now.ToLongTimeString());
+                            item.Tag = cvalue;
+                            item.SubItems.Add(source.Subclass);
+                            item.SubItems.Add(cvalue.ToString());
                             var hextostringWithNoise = CommonUtilities.HexToString(
                                 (string)new StringConverter().ConvertFromString(cvalue.ToString()));
                             var stripnoise = Regex.Replace(hextostringWithNoise, @"[^\u000A-\u007F]+", string.Empty);
-                            l.SubItems.Add(stripnoise);
-                            staticForm.MessagesLogLV.Items.Add(l);
+                            item.SubItems.Add(stripnoise);
+                            staticForm.MessagesLogLV.Items.Add(item);
                         }
                         else
                         {
@@ -90,13 +90,13 @@ namespace WELLANO.GSatMicroToolkit
                 {
                     if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("buf")) // Iridium has said to send this message
                     {
-                        ListViewItem l = new ListViewItem(DateTime.Now.ToLongTimeString());
-                        l.Tag = source;
-                        l.SubItems.Add(source.Subclass);
-                        l.SubItems.Add(source.Fields[i].Value.ToString());
-                        l.SubItems.Add(CommonUtilities.HexToString(
+                        ListViewItem item = new ListViewItem(DateTime.Now.ToLongTimeString());
+                        item.Tag = source;
+                        item.SubItems.Add(source.Subclass);
+                        item.SubItems.Add(source.Fields[i].Value.ToString());
+                        item.SubItems.Add(CommonUtilities.HexToString(
                             (string)new StringConverter().ConvertFromString(source.Fields[i].Value.ToString())));
-                        staticForm.MessagesLogLV.Items.Add(l);
+                        staticForm.MessagesLogLV.Items.Add(item);
                     }
                     if (source.Fields[i].Name != null && source.Fields[i].Name.Equals("msg"))
                     {
@@ -104,19 +104,17 @@ namespace WELLANO.GSatMicroToolkit
                         row[currRow + 2] = source.Fields[i].Name;
                         if (source.Fields[i].Value != null)
                         {
-                            row[currRow + 3] = source.Fields[i].Value;
-
                             object cvalue = source.Fields[i].Value;
                             row[currRow + 3] = cvalue;
 
-                            ListViewItem l = new ListViewItem(DateTime.Now.ToLongTimeString());
-                            l.Tag = cvalue;
-                            l.SubItems.Add(cvalue.ToString());
+                            ListViewItem item = new ListViewItem(DateTime.Now.ToLongTimeString());
+                            item.Tag = cvalue;
+                            item.SubItems.Add(cvalue.ToString());
                             var hextostringWithNoise = CommonUtilities.HexToString(
                                 (string)new StringConverter().ConvertFromString(cvalue.ToString()));
                             var stripnoise = Regex.Replace(hextostringWithNoise, @"[^\u000A-\u007F]+", string.Empty);
-                            l.SubItems.Add(stripnoise);
-                            staticForm.MOMessagesLV.Items.Add(l);
+                            item.SubItems.Add(stripnoise);
+                            staticForm.MOMessagesLV.Items.Add(item);
 
                         }
                         else
