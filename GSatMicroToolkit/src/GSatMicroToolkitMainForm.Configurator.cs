@@ -96,12 +96,12 @@ namespace WELLANO.GSatMicroToolkit
                         break;
 
                     case "JCS.ToggleSwitch":
-                        JCS.ToggleSwitch bl = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as JCS.ToggleSwitch;
+                        JCS.ToggleSwitch toggleSwitch = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as JCS.ToggleSwitch;
 
                         row["parameterId"] = currControlIdx;
                         row["parameterName"] = cmdName;
                         // Toggles are stored as 1 or 0, the values the load switch recognises.
-                        row["parameterValue"] = bl.Checked ? 1 : 0;
+                        row["parameterValue"] = toggleSwitch.Checked ? 1 : 0;
                         paramsStorage.Rows.Add(row);
                         break;
                     default:
@@ -124,14 +124,12 @@ namespace WELLANO.GSatMicroToolkit
                 if (DialogResult.OK == staticForm.saveSettingsToFileDialog.ShowDialog())
                 {
                     // Get the extension of specified file
-                    string filePath = Path.GetExtension(staticForm.saveSettingsToFileDialog.FileName);
+                    string fileExtension = Path.GetExtension(staticForm.saveSettingsToFileDialog.FileName);
 
-                    switch (filePath)
+                    switch (fileExtension)
                     {
                         case ".wellanoMicroStngs":
                             {
-                                staticForm.saveSettingsToFileDialog.FileName = staticForm.saveSettingsToFileDialog.FileName;
-
                                 // true writes the table schema with the data, so ReadXml on load
                                 // can rebuild typed columns.
                                 paramsStorage.WriteXml(staticForm.saveSettingsToFileDialog.FileName, true);
@@ -142,7 +140,7 @@ namespace WELLANO.GSatMicroToolkit
                             {
                                 // Reached when the chosen name has a different extension; thrown
                                 // after the dialog, it is shown in the status label.
-                                throw new ArgumentOutOfRangeException(filePath);
+                                throw new ArgumentOutOfRangeException(fileExtension);
                             }
                     }
 
@@ -172,9 +170,9 @@ namespace WELLANO.GSatMicroToolkit
             if (DialogResult.OK == staticForm.loadSettingsFromFileDialog.ShowDialog())
             {
                 // Get the extension of specified file
-                string filePath = Path.GetExtension(staticForm.loadSettingsFromFileDialog.FileName);
+                string fileExtension = Path.GetExtension(staticForm.loadSettingsFromFileDialog.FileName);
 
-                switch (filePath)
+                switch (fileExtension)
                 {
                     case ".wellanoMicroStngs":
                         {
@@ -281,20 +279,20 @@ namespace WELLANO.GSatMicroToolkit
                             break;
 
                         case "JCS.ToggleSwitch":
-                            JCS.ToggleSwitch bl = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as JCS.ToggleSwitch;
+                            JCS.ToggleSwitch toggleSwitch = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as JCS.ToggleSwitch;
                             switch (source.Rows[currRowIdx]["parameterValue"].ToString())
                             {
                                 case "0":
-                                    bl.Checked = false;
+                                    toggleSwitch.Checked = false;
                                     break;
 
                                 case "1":
-                                    bl.Checked = true;
+                                    toggleSwitch.Checked = true;
                                     break;
 
                                 // Any value other than "0" or "1" turns the toggle off.
                                 default:
-                                    bl.Checked = false;
+                                    toggleSwitch.Checked = false;
                                     break;
                             }
 
@@ -339,8 +337,7 @@ namespace WELLANO.GSatMicroToolkit
                         // in GSatMicroCmds, then that key's value to a key in
                         // GSatMicroCmdsDescription. An unmatched index gives a default pair and a
                         // null name.
-                        var currCmd = GSatMicroCmdsDescription.FirstOrDefault(x => x.Value == GSatMicroCmds.FirstOrDefault(y => y.Value == currControlIdx).Key);
-                        string cmdName = currCmd.Key;
+                        string cmdName = GSatMicroCmdsDescription.FirstOrDefault(x => x.Value == GSatMicroCmds.FirstOrDefault(y => y.Value == currControlIdx).Key).Key;
 
                         Type objType = GetControlByName("Param" + currControlIdx + "Label").GetType();
 
@@ -452,7 +449,7 @@ namespace WELLANO.GSatMicroToolkit
                                 break;
 
                             case "JCS.ToggleSwitch":
-                                JCS.ToggleSwitch bl = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as JCS.ToggleSwitch;
+                                JCS.ToggleSwitch toggleSwitch = staticForm.Controls.Find("Param" + currControlIdx + "Label", true).FirstOrDefault() as JCS.ToggleSwitch;
 
                                 if (parameterCheckbox.Checked)
                                 {
@@ -467,14 +464,14 @@ namespace WELLANO.GSatMicroToolkit
                                         // "True" or "False", since bool.Parse throws on anything
                                         // else, including "0" or "1"; the catch below then stops
                                         // the whole write loop.
-                                        ConfigNewCmdsDGV.Rows.Add(cmdName, bool.Parse(currVal) == true ? "INPUT1" : "INPUT0", bl.Checked == true ? "INPUT1" : "INPUT0");
+                                        ConfigNewCmdsDGV.Rows.Add(cmdName, bool.Parse(currVal) ? "INPUT1" : "INPUT0", toggleSwitch.Checked ? "INPUT1" : "INPUT0");
                                     }
                                     else
                                     {
-                                        ConfigNewCmdsDGV.Rows.Add(cmdName, bool.Parse(currVal) == true ? "Yes" : "No", bl.Checked == true ? "Yes" : "No");
+                                        ConfigNewCmdsDGV.Rows.Add(cmdName, bool.Parse(currVal) ? "Yes" : "No", toggleSwitch.Checked ? "Yes" : "No");
                                     }
 
-                                    if (bl.Checked)
+                                    if (toggleSwitch.Checked)
                                     {
                                         ToMicroCommands[cmdKey]("settings.flash(settings." + cmdName + ",1)\n");
                                     }
@@ -485,10 +482,10 @@ namespace WELLANO.GSatMicroToolkit
 
                                     // Stores "True"/"False", the form the bool.Parse calls above
                                     // expect on the next write.
-                                    ReplaceOldValue(currControlIdx, bl.Checked.ToString());
+                                    ReplaceOldValue(currControlIdx, toggleSwitch.Checked.ToString());
                                     parameterCheckbox.Checked = false;
                                     parameterPictureBox.Image = Properties.Resources.green_led; //Set LED to green state
-                                    bl.AllowUserChange = false;
+                                    toggleSwitch.AllowUserChange = false;
 
                                     anyChanges = true;
                                 }
@@ -521,8 +518,8 @@ namespace WELLANO.GSatMicroToolkit
                 }
                 catch (Exception e)
                 {
-                    MessageBox.Show(e.Message.ToString());
-                    ConfigStatusLabel.Text = e.Message.ToString();
+                    MessageBox.Show(e.Message);
+                    ConfigStatusLabel.Text = e.Message;
                     // Holds the image box of the parameter reached when the exception occurred, so
                     // the red LED marks where the loop stopped; earlier parameters keep the green
                     // they already got.
@@ -556,7 +553,7 @@ namespace WELLANO.GSatMicroToolkit
             }
             catch (Exception x)
             {
-                this.ConfigStatusLabel.Text = x.Message.ToString();
+                this.ConfigStatusLabel.Text = x.Message;
             }
         }
 
@@ -604,7 +601,7 @@ namespace WELLANO.GSatMicroToolkit
             }
             catch (Exception x)
             {
-                ConfigStatusLabel.Text = x.Message.ToString();
+                ConfigStatusLabel.Text = x.Message;
             }
 
             // Save and load re-enable their buttons after awaiting; the write button is not
@@ -626,7 +623,7 @@ namespace WELLANO.GSatMicroToolkit
             }
             catch (Exception x)
             {
-                ConfigStatusLabel.Text = x.Message.ToString();
+                ConfigStatusLabel.Text = x.Message;
             }
 
             loadParamsButton.Enabled = true;
@@ -674,13 +671,13 @@ namespace WELLANO.GSatMicroToolkit
             staticForm.lonLabel.Text = Longitude.ToString();
             // The map links are hidden only at exactly 0,0, taken as no fix; a real position on
             // both zero lines is also hidden.
-            bool anything = (Latitude != 0) || (Longitude != 0);
+            bool hasPosition = (Latitude != 0) || (Longitude != 0);
 
-            staticForm.OpenStreetMapLinklabel.Visible = anything;
+            staticForm.OpenStreetMapLinklabel.Visible = hasPosition;
 
-            staticForm.GoogleMapLinklabel.Visible = anything;
+            staticForm.GoogleMapLinklabel.Visible = hasPosition;
 
-            staticForm.BingMapLinklabel.Visible = anything;
+            staticForm.BingMapLinklabel.Visible = hasPosition;
         }
 
         private static void UpdateAltitude(double AltitudeMeters)

@@ -34,14 +34,14 @@ namespace WELLANO.GSatMicroToolkit
         }
 
 
-        private static void UpdateSpeed(double Speedmc)
+        private static void UpdateSpeed(double SpeedMetersPerSecond)
         {
             // Zero and negative speeds leave _micro.SpeedKnots at its previous value and only
             // reset the label. The label shows km/h (m/s × 3.6); e.g. 10 m/s shows "36".
-            if (Speedmc > 0.0)
+            if (SpeedMetersPerSecond > 0.0)
             {
-                staticForm._micro.SpeedKnots = Speedmc * SpdMsToKnots;
-                staticForm.spdLabel.Text = string.Format("{0:f0}", Speedmc * 3.6);
+                staticForm._micro.SpeedKnots = SpeedMetersPerSecond * SpdMsToKnots;
+                staticForm.spdLabel.Text = string.Format("{0:f0}", SpeedMetersPerSecond * 3.6);
             }
             else
             {
@@ -76,10 +76,10 @@ namespace WELLANO.GSatMicroToolkit
             {
                 // This reads the first selected item. If items exist but none is selected,
                 // SelectedItems[0] throws.
-                var s2 = (string)new StringConverter().ConvertFromString(this.MessagesLogLV.SelectedItems[0].SubItems[2].Text);
-                var mf = new MessageContentForm(CommonUtilities.HexToString(s2));
+                var hexMessage = this.MessagesLogLV.SelectedItems[0].SubItems[2].Text;
+                var messageForm = new MessageContentForm(CommonUtilities.HexToString(hexMessage));
 
-                mf.ShowDialog();
+                messageForm.ShowDialog();
             }
         }
 
@@ -108,8 +108,7 @@ namespace WELLANO.GSatMicroToolkit
             {
                 // double.Parse uses the current culture; a value with a different decimal
                 // separator throws here.
-                var pHdop = double.Parse(phdop.ToString());
-                staticForm.phdopLabel.Text = string.Format("{0:f1}", pHdop);
+                staticForm.phdopLabel.Text = string.Format("{0:f1}", double.Parse(phdop.ToString()));
             }
             else
             {
@@ -122,8 +121,7 @@ namespace WELLANO.GSatMicroToolkit
         {
             if (ptimer != null)
             {
-                double pTimer = double.Parse(ptimer.ToString());
-                staticForm.GNSSPtimerLabel.Text = string.Format("{0:f1}", pTimer);
+                staticForm.GNSSPtimerLabel.Text = string.Format("{0:f1}", double.Parse(ptimer.ToString()));
             }
             else
             {
@@ -135,11 +133,11 @@ namespace WELLANO.GSatMicroToolkit
         {
             // The folder is listed only if it exists; otherwise the combo box keeps its previous
             // entries.
-            string filename = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GSatMicroFirmwareFiles";
-            if (Directory.Exists(filename))
+            string firmwareFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GSatMicroFirmwareFiles";
+            if (Directory.Exists(firmwareFolder))
             {
                 this.FWFilepath.Items.Clear();
-                foreach (string file in Directory.GetFiles(filename))
+                foreach (string file in Directory.GetFiles(firmwareFolder))
                 {
                     this.FWFilepath.Items.Add(file);
                 }
@@ -225,26 +223,26 @@ namespace WELLANO.GSatMicroToolkit
                 Settings.Default.IsLogToAppend = startLogDialog.LogAppend;
                 Settings.Default.IsLogToSaveHistory = startLogDialog.LogSaveHistory;
                 Settings.Default.IsLogToAddTimestamp = startLogDialog.LogTimestamp;
-                FileStream _logFileStream = null;
+                FileStream logFileStream = null;
                 try
                 {
                     // open log file for writing
-                    _logFileStream = new FileStream(Settings.Default.LogFileName, Settings.Default.IsLogToAppend ? FileMode.Append : FileMode.Create);
+                    logFileStream = new FileStream(Settings.Default.LogFileName, Settings.Default.IsLogToAppend ? FileMode.Append : FileMode.Create);
                     // optionally save existing contents
                     if (Settings.Default.IsLogToSaveHistory)
                     {
                         // Plain-text contents go into the file before the writer is created, so
                         // earlier output comes before new lines.
-                        logRichTextBox.SaveFile(_logFileStream, RichTextBoxStreamType.PlainText);
+                        logRichTextBox.SaveFile(logFileStream, RichTextBoxStreamType.PlainText);
                     }
                 }
                 catch (Exception fe)
                 {
                     // On failure the stream is closed, logging is shown as stopped and the method
                     // returns.
-                    if (_logFileStream != null)
+                    if (logFileStream != null)
                     {
-                        _logFileStream.Close();
+                        logFileStream.Close();
                     }
                     IsLogStarted = false;
                     StopLog();
@@ -258,7 +256,7 @@ namespace WELLANO.GSatMicroToolkit
                     _logWriter = null;
                 }
                 // create stream writer
-                _logWriter = new StreamWriter(_logFileStream);
+                _logWriter = new StreamWriter(logFileStream);
                 // AutoFlush writes each line to disk right away, so the log is kept if the program
                 // ends without StopLog.
                 _logWriter.AutoFlush = true;
@@ -564,8 +562,7 @@ namespace WELLANO.GSatMicroToolkit
         {
             if (psettle != null)
             {
-                double pSettle = double.Parse(psettle.ToString());
-                staticForm.psettleLabel.Text = string.Format("{0:f1}", pSettle);
+                staticForm.psettleLabel.Text = string.Format("{0:f1}", double.Parse(psettle.ToString()));
             }
             else
             {
@@ -689,7 +686,7 @@ namespace WELLANO.GSatMicroToolkit
                 // The first character selects the constellation and the rest is the numeric
                 // satellite id; a one-character token gives id 0. A non-numeric remainder makes
                 // int.Parse throw.
-                int snr = (sats.Substring(1).Length > 0 ? int.Parse(sats.Substring(1)) : 0);
+                int svid = (sats.Substring(1).Length > 0 ? int.Parse(sats.Substring(1)) : 0);
                 int azimuthHeading = int.Parse(strParams[0]);
                 int elevation = int.Parse(strParams[1]);
                 int SUBF = int.Parse(strParams[2]);
@@ -700,62 +697,61 @@ namespace WELLANO.GSatMicroToolkit
                     // Remove if existing before adding
                     foreach (var item in gpsMicroSatelliteList)
                     {
-                        if (item.SVID.Equals(snr))
+                        if (item.SVID.Equals(svid))
                         {
                             gpsMicroSatelliteList.Remove(item);
                             break;
                         }
                     }
-                    gpsMicroSatelliteList.Add(new GnssSatellite(sattype, snr, elevation, azimuthHeading, SUBF));
+                    gpsMicroSatelliteList.Add(new GnssSatellite(sattype, svid, elevation, azimuthHeading, SUBF));
                 }
                 else if (sats.Substring(0, 1).Equals("S"))
                 {
                     sattype = GnssSatellite.GnssTypes.SBAS;
-                    snr += 0;
                     // Remove if existing before adding
                     foreach (var item in sbasMicroSatelliteList)
                     {
-                        if (item.SVID.Equals(snr))
+                        if (item.SVID.Equals(svid))
                         {
                             sbasMicroSatelliteList.Remove(item);
                             break;
                         }
                     }
-                    sbasMicroSatelliteList.Add(new GnssSatellite(sattype, snr, elevation, azimuthHeading, SUBF));
+                    sbasMicroSatelliteList.Add(new GnssSatellite(sattype, svid, elevation, azimuthHeading, SUBF));
                 }
                 else if (sats.Substring(0, 1).Equals("U"))
                 {
                     sattype = GnssSatellite.GnssTypes.Galileo;
                     // Galileo ids are shifted down by 300 before lookup and storage, so the list
                     // holds the reduced value; e.g. U301 is stored as 1.
-                    snr -= 300;
+                    svid -= 300;
                     // Remove if existing before adding
                     foreach (var item in galileoMicroSatelliteList)
                     {
-                        if (item.SVID.Equals(snr))
+                        if (item.SVID.Equals(svid))
                         {
                             galileoMicroSatelliteList.Remove(item);
                             break;
                         }
                     }
-                    galileoMicroSatelliteList.Add(new GnssSatellite(sattype, snr, elevation, azimuthHeading, SUBF));
+                    galileoMicroSatelliteList.Add(new GnssSatellite(sattype, svid, elevation, azimuthHeading, SUBF));
                 }
                 else if (sats.Substring(0, 1).Equals("L"))
                 {
                     sattype = GnssSatellite.GnssTypes.GLONASS;
                     // GLONASS ids are shifted down by 64; e.g. L65 is stored as 1. Duplicate
                     // checks compare against the shifted value.
-                    snr -= 64;
+                    svid -= 64;
                     // Remove if existing before adding
                     foreach (var item in glonassMicroSatelliteList)
                     {
-                        if (item.SVID.Equals(snr))
+                        if (item.SVID.Equals(svid))
                         {
                             glonassMicroSatelliteList.Remove(item);
                             break;
                         }
                     }
-                    glonassMicroSatelliteList.Add(new GnssSatellite(sattype, snr, elevation, azimuthHeading, SUBF));
+                    glonassMicroSatelliteList.Add(new GnssSatellite(sattype, svid, elevation, azimuthHeading, SUBF));
                 }
             }
         }
@@ -861,23 +857,21 @@ namespace WELLANO.GSatMicroToolkit
         {
             var simulatedSatGraphics = Graphics.FromImage(this._simulatedSatsBitmap);
 
-            int x1 = this.SimulatedSatsPictureBox.Width;
-            int y1 = this.SimulatedSatsPictureBox.Height;
-            simulatedSatGraphics.TranslateTransform(x1 / 2, y1 / 2);
-            int height = this.SimulatedSatsPictureBox.Height;
+            simulatedSatGraphics.TranslateTransform(this.SimulatedSatsPictureBox.Width / 2, this.SimulatedSatsPictureBox.Height / 2);
+            int diameter = this.SimulatedSatsPictureBox.Height;
             // As in MapsPicturePaint, both sizes take the smaller side so the simulated sky map is
             // square.
             int width = this.SimulatedSatsPictureBox.Height;
             if (this.SimulatedSatsPictureBox.Width < this.SimulatedSatsPictureBox.Height)
             {
-                height = this.SimulatedSatsPictureBox.Width;
+                diameter = this.SimulatedSatsPictureBox.Width;
                 width = this.SimulatedSatsPictureBox.Width;
             }
 
             // draw base map
-            this.DrawSimulatedMap(simulatedSatGraphics, height, width, width);
+            this.DrawSimulatedMap(simulatedSatGraphics, diameter, width, width);
 
-            await this.DrawSimulatedSatellitesAsync(simulatedSatGraphics, height);
+            await this.DrawSimulatedSatellitesAsync(simulatedSatGraphics, diameter);
 
             this.SimulatedSatsPictureBox.Image = this._simulatedSatsBitmap;
             simulatedSatGraphics.Dispose();
@@ -886,27 +880,25 @@ namespace WELLANO.GSatMicroToolkit
         {
             var satGraphics = Graphics.FromImage(this._gnssBitmap);
 
-            int x1 = this.GNSSSatsPictureBox.Width;
-            int y1 = this.GNSSSatsPictureBox.Height;
             // The origin moves to the picture box centre so polar coordinates can be drawn around
             // (0,0).
-            satGraphics.TranslateTransform(x1 / 2, y1 / 2);
-            int height = this.GNSSSatsPictureBox.Height;
+            satGraphics.TranslateTransform(this.GNSSSatsPictureBox.Width / 2, this.GNSSSatsPictureBox.Height / 2);
+            int diameter = this.GNSSSatsPictureBox.Height;
             // Width starts from Height on purpose so the drawing area is square, using the smaller
             // side of the picture box; DrawMap receives that side as both diameter and extent.
             int width = this.GNSSSatsPictureBox.Height;
             if (this.GNSSSatsPictureBox.Width < this.GNSSSatsPictureBox.Height)
             {
-                height = this.GNSSSatsPictureBox.Width;
+                diameter = this.GNSSSatsPictureBox.Width;
                 width = this.GNSSSatsPictureBox.Width;
             }
 
             // draw base map
-            this.DrawMap(satGraphics, height, width, width);
+            this.DrawMap(satGraphics, diameter, width, width);
 
             // The image is assigned only after the icons finish, so the picture box shows the
             // completed bitmap.
-            await this.DrawSatellitesAsync(satGraphics, height);
+            await this.DrawSatellitesAsync(satGraphics, diameter);
 
             this.GNSSSatsPictureBox.Image = this._gnssBitmap;
             satGraphics.Dispose();
@@ -973,11 +965,11 @@ namespace WELLANO.GSatMicroToolkit
             }
 
             // azimuth lines
-            double module = Math.PI / 8;
+            double angleStep = Math.PI / 8;
             // Eight diameters spaced π/8 apart, each running from angle i·π/8 to the opposite
             // side, give sixteen spokes at 22.5° steps.
             for (int i = 0; i <= 7; i++)
-                gnssGraphics.DrawLine(_scopePen, PolarToXY(diameter / 2, i * module), PolarToXY(diameter / 2, (i + 8) * module));
+                gnssGraphics.DrawLine(_scopePen, PolarToXY(diameter / 2, i * angleStep), PolarToXY(diameter / 2, (i + 8) * angleStep));
 
         }
 
@@ -1029,9 +1021,9 @@ namespace WELLANO.GSatMicroToolkit
                 simulatedGraphics.DrawEllipse(_scopePen, -size / 2, -size / 2, size, size);
             }
 
-            double module = Math.PI / 8;
+            double angleStep = Math.PI / 8;
             for (int i = 0; i <= 7; i++)
-                simulatedGraphics.DrawLine(_scopePen, PolarToXY(diameter / 2, i * module), PolarToXY(diameter / 2, (i + 8) * module));
+                simulatedGraphics.DrawLine(_scopePen, PolarToXY(diameter / 2, i * angleStep), PolarToXY(diameter / 2, (i + 8) * angleStep));
         }
         private Point PolarToXY(double radius, double angle)
         {
@@ -1091,8 +1083,7 @@ namespace WELLANO.GSatMicroToolkit
                 }
                 // The signal bar is drawn 5 px right of and 18 px below the satellite centre, and
                 // the label is drawn 14 px above it.
-                var point = new Point(location.X + 5, location.Y + 18);
-                this.DrawImage(graphics, signalBarImage, point);
+                this.DrawImage(graphics, signalBarImage, new Point(location.X + 5, location.Y + 18));
             }
             else
             {

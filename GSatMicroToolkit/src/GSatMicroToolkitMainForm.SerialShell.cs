@@ -83,7 +83,7 @@ namespace WELLANO.GSatMicroToolkit
         }
 
         /// <summary>
-        /// Function to read Serial Port and get data length
+        /// Serial read thread body: reads until the port closes and passes received text on
         /// </summary>
         private void SerialReadThread()
         {
@@ -121,10 +121,10 @@ namespace WELLANO.GSatMicroToolkit
                         // each call normally hands over whole lines. For example, with 12 bytes
                         // held and an LF at index 4, five bytes are processed and seven are kept
                         // for the next pass.
-                        int iNEW_LINE_numberIndex = Array.IndexOf(_receiveBytes, (byte)10, 0, _receiveIndex);
-                        if (iNEW_LINE_numberIndex >= 0)
+                        int newLineIndex = Array.IndexOf(_receiveBytes, (byte)10, 0, _receiveIndex);
+                        if (newLineIndex >= 0)
                         {
-                            ProcessReceivedData(iNEW_LINE_numberIndex + 1);
+                            ProcessReceivedData(newLineIndex + 1);
                         }
                     }
                 }
@@ -228,7 +228,7 @@ namespace WELLANO.GSatMicroToolkit
                     if (m.Success)
                         parseLength += m.Length;
 
-                    // return what's left, with non-escaped (e.g. partial) prefixes stripped
+                    // remove the sequence and look for the next one
                     text = text.Remove(escapeIndex, parseLength);
                 }
 
@@ -336,7 +336,7 @@ namespace WELLANO.GSatMicroToolkit
                 else
                 {
                     // replace nonprintables
-                    text = _nonprintableRegex.Replace(text, delegate (Match m) { return $""; });
+                    text = _nonprintableRegex.Replace(text, delegate (Match m) { return string.Empty; });
                 }
 
                 // Selecting at MaxLength places an empty selection at the end of the text, so the
@@ -437,7 +437,7 @@ namespace WELLANO.GSatMicroToolkit
                 else
                 {
                     // replace nonprintables
-                    text = _nonprintableRegex.Replace(text, delegate (Match m) { return $""; });
+                    text = _nonprintableRegex.Replace(text, delegate (Match m) { return string.Empty; });
                 }
 
                 firmwareFlashOutputRTB.Select(firmwareFlashOutputRTB.MaxLength, 0);
@@ -535,13 +535,13 @@ namespace WELLANO.GSatMicroToolkit
             // box depends on the tab.
             if (hide || !hide)
             {
-                // 0x0400 + 63 is WM_USER + 63, the rich edit message that keeps the selection
+                // WM_USER + 63 is EM_HIDESELECTION, the rich edit message that keeps the selection
                 // visible when the control loses focus.
-                SendMessage(logRichTextBox.Handle, 0x0400 + 63, hide ? 1 : 0, 0);
+                SendMessage(logRichTextBox.Handle, WM_USER + 63, hide ? 1 : 0, 0);
             }
             if (MainTabControl.SelectedIndex == 3)
             {
-                SendMessage(firmwareFlashOutputRTB.Handle, 0x0400 + 63, hide ? 1 : 0, 0);
+                SendMessage(firmwareFlashOutputRTB.Handle, WM_USER + 63, hide ? 1 : 0, 0);
             }
         }
 
@@ -553,8 +553,8 @@ namespace WELLANO.GSatMicroToolkit
         {
             // Negative mode swaps foreground and background. Bright only affects the foreground,
             // and the background always uses the normal palette.
-            int color = (int)(_textNegative ? _textBackgroundColor : _textForegroundColor);
-            return _textBright ? _textBrightColors[color] : _textNormalColors[color];
+            int colorIndex = (int)(_textNegative ? _textBackgroundColor : _textForegroundColor);
+            return _textBright ? _textBrightColors[colorIndex] : _textNormalColors[colorIndex];
         }
 
         /// <summary>
@@ -563,8 +563,8 @@ namespace WELLANO.GSatMicroToolkit
         /// <returns></returns>
         Color GetTextBackgroundColor()
         {
-            int color = (int)(_textNegative ? _textForegroundColor : _textBackgroundColor);
-            return _textNormalColors[color];
+            int colorIndex = (int)(_textNegative ? _textForegroundColor : _textBackgroundColor);
+            return _textNormalColors[colorIndex];
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace WELLANO.GSatMicroToolkit
 
         /// <summary>
         /// Event Handler for loading a WELLANO package in the toolkit.
-        /// The Package selected by the user is stored in duration of the apps' lifetime.
+        /// The package selected by the user is saved in the settings.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -603,10 +603,9 @@ namespace WELLANO.GSatMicroToolkit
             }
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string pkgPath = openFileDialog.FileName;
                 // The path is saved at once, so the settings reload when the Connect menu opens
                 // keeps it.
-                Properties.Settings.Default.PackageFile = pkgPath;
+                Properties.Settings.Default.PackageFile = openFileDialog.FileName;
                 Properties.Settings.Default.Save();
             }
 
@@ -627,8 +626,8 @@ namespace WELLANO.GSatMicroToolkit
         }
 
         /// <summary>
-        /// Event Handler function that builds up the tool strip drop comboBox. 
-        /// The drop down lists all the available Serial ports.
+        /// Event Handler function that builds up the Connect menu drop-down.
+        /// The drop down lists the saved user serial ports.
         /// </summary>
         /// <param name="sender">Object that was clicked.</param>
         /// <param name="e">EventArgs that contains the event data.</param>
@@ -656,7 +655,7 @@ namespace WELLANO.GSatMicroToolkit
         }
 
         /// <summary>
-        /// Event Handler for clicking Serial connection tool in Toolbat
+        /// Event Handler for clicking a saved serial port in the Connect menu
         /// </summary>
         /// <param name="sender">Object that was clicked.</param>
         /// <param name="e">EventArgs that contains the event data.</param>
@@ -672,7 +671,7 @@ namespace WELLANO.GSatMicroToolkit
 
         #region helper
         /// <summary>
-        /// Function used to check if user does not enter text and have the caret set to the end of text
+        /// Event Handler that moves the caret to the end of the command text after an item is selected
         /// </summary>
         /// <param name="sender">Object that was clicked.</param>
         /// <param name="e">EventArgs that contains the event data.</param>
@@ -774,12 +773,12 @@ namespace WELLANO.GSatMicroToolkit
                 // Index 0 is the newest command, so Up moves to older entries and Down moves to
                 // newer ones. Going below 0 to -1 clears the box, and going past either end only
                 // beeps.
-                case Keys.Down:  // previous command in history
+                case Keys.Down:  // newer command in history
                     GetCommandFromHistory(_historyIndex - 1);
                     e.Handled = true;
                     break;
 
-                case Keys.Up: // next command in history
+                case Keys.Up: // older command in history
                     GetCommandFromHistory(_historyIndex + 1);
                     e.Handled = true;
                     break;
@@ -893,13 +892,13 @@ namespace WELLANO.GSatMicroToolkit
                         e.SuppressKeyPress = true;
                         break;
 
-                    case Keys.Down:  // previous command in history
+                    case Keys.Down:  // newer command in history
                         commandComboBox.Focus();
                         GetCommandFromHistory(_historyIndex - 1);
                         e.SuppressKeyPress = true;
                         break;
 
-                    case Keys.Up: // next command in history
+                    case Keys.Up: // older command in history
                         commandComboBox.Focus();
                         GetCommandFromHistory(_historyIndex + 1);
                         e.SuppressKeyPress = true;
@@ -939,12 +938,12 @@ namespace WELLANO.GSatMicroToolkit
                     case Keys.Z: // ctrl-Z
                         if (SerialPortIsOpen() || Properties.Settings.Default.BLEConnection)
                         {
-                            byte[] b = new byte[1];
+                            byte[] controlCode = new byte[1];
                             // Turns a letter key into its control code: Ctrl+B is 2, Ctrl+D is 4
                             // and Ctrl+Z is 26. This works because Keys.A through Keys.Z are
                             // consecutive.
-                            b[0] = (byte)(e.KeyCode - Keys.A + 1);
-                            write("", b, 0, 1);
+                            controlCode[0] = (byte)(e.KeyCode - Keys.A + 1);
+                            write("", controlCode, 0, 1);
                         }
                         // Sending a control character turns scroll lock off, so the device's reply
                         // is shown straight away.
@@ -957,7 +956,7 @@ namespace WELLANO.GSatMicroToolkit
         }
 
         /// <summary>
-        /// Event Handler for Key Presses for command Box
+        /// Event Handler for key presses in logRichTextBox; letters and digits go to the command box
         /// </summary>
         /// <param name="sender">Object that was clicked.</param>
         /// <param name="e">EventArgs that contains the event data.</param>
@@ -976,7 +975,7 @@ namespace WELLANO.GSatMicroToolkit
         }
 
         /// <summary>
-        /// Event Handler method that handles when the ScrollLock is disengaged
+        /// Event Handler method that follows the Scroll Lock key state
         /// </summary>
         /// <param name="sender">Object that was clicked.</param>
         /// <param name="e">EventArgs that contains the event data.</param>
@@ -1035,9 +1034,9 @@ namespace WELLANO.GSatMicroToolkit
 
                 if (parsedDataArray != null && parsedDataArray.Length > 0)
                 {
-                    for (int pda_idx = 0; pda_idx < parsedDataArray.Length; pda_idx++)
+                    for (int index = 0; index < parsedDataArray.Length; index++)
                     {
-                        parsedData = parsedDataArray[pda_idx];
+                        parsedData = parsedDataArray[index];
                         // Only records whose Class has a registered handler are dispatched.
                         // Records without one are dropped.
                         if (!parsedData.Value.Equals(null) && !parsedData.Value.Class.Equals(null)
@@ -1060,7 +1059,7 @@ namespace WELLANO.GSatMicroToolkit
 
 
         /// <summary>
-        /// Function to use parse trace data in another thread
+        /// Function to parse trace data from any thread; off the UI thread it re-posts itself
         /// </summary>
         /// <param name="text"></param>
         private void ParseTraceDataThreadSafe(string text)
@@ -1093,7 +1092,7 @@ namespace WELLANO.GSatMicroToolkit
                 staticForm.write(payload, null, 0, 0);
             } else
             {
-                throw new ArgumentException(string.Format("Connection with GSatMicro is not established"));
+                throw new ArgumentException("Connection with GSatMicro is not established");
             }
         }
 

@@ -480,21 +480,21 @@ namespace WELLANO.GSatMicroToolkit
         /// </summary>
         private void SelectBaudMenuItem(ToolStripMenuItem toolStripMenuItem, int baud)
         {
-            string str = baud.ToString();
+            string baudText = baud.ToString();
             foreach (ToolStripMenuItem item in toolStripMenuItem.DropDownItems)
             {
-                item.Checked = item.Text == str;
+                item.Checked = item.Text == baudText;
             }
         }
 
         void serialToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SerialConnectDialog scd = new SerialConnectDialog();
-            if (scd.ShowDialog() == DialogResult.OK)
+            SerialConnectDialog connectDialog = new SerialConnectDialog();
+            if (connectDialog.ShowDialog() == DialogResult.OK)
             {
                 serialConnected = ConnectSerial(true);
             }
-            scd.Dispose();
+            connectDialog.Dispose();
         }
 
         /// <summary>
@@ -734,19 +734,19 @@ namespace WELLANO.GSatMicroToolkit
             }
 
             int n = parts.Length - 1;
-            string s = parts[n];
+            string result = parts[n];
             --n;
             for (; n > 0; n--)
             {
-                if (parts[0].Length + parts[n].Length + s.Length + 2 > length)
+                if (parts[0].Length + parts[n].Length + result.Length + 2 > length)
                 {
-                    s = @"...\" + s;
+                    result = @"...\" + result;
                     break;
                 }
-                s = parts[n] + @"\" + s;
+                result = parts[n] + @"\" + result;
             }
-            s = parts[0] + @"\" + s;
-            return s;
+            result = parts[0] + @"\" + result;
+            return result;
         }
 
         /// <summary>
@@ -868,7 +868,7 @@ namespace WELLANO.GSatMicroToolkit
         /// <summary>
         /// Splits text into complete CR-terminated lines, each keeping its trailing '\r'. Any
         /// unterminated tail is held in _partialLine and prepended to the next call's text, so a
-        /// line split across two reads is rejected as two lines only if the partial-line timer
+        /// line split across two reads is shown as two lines only if the partial-line timer
         /// flushes it first.
         /// </summary>
         private List<string> GetLinesFromText(string text)
@@ -915,10 +915,10 @@ namespace WELLANO.GSatMicroToolkit
 
         /// <summary>
         /// Over BLE the string content is sent and the result is returned; over serial the string
-        /// is written if non-empty, otherwise rawData[p1..p1+p2) is written, and the result is
+        /// is written if non-empty, otherwise rawData[offset..offset+count) is written, and the result is
         /// always false.
         /// </summary>
-        bool write(string content, byte[] rawData, int p1 = 0, int p2 = 0)
+        bool write(string content, byte[] rawData, int offset = 0, int count = 0)
         {
             bool ret = false;
             if (Settings.Default.BLEConnection)
@@ -942,7 +942,7 @@ namespace WELLANO.GSatMicroToolkit
                 }
                 else
                 {
-                    _serialPort.Write(rawData, p1, p2);
+                    _serialPort.Write(rawData, offset, count);
                 }
             }
 
