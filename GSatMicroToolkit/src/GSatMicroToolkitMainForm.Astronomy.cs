@@ -9,13 +9,12 @@ namespace WELLANO.GSatMicroToolkit
 
         private double ATan2(double y, double x)
         {
-            var num = 0d;
-            num = Math.Atan(y / x);
+            var angle = Math.Atan(y / x);
             if (x < 0.0)
-                num += Math.PI;
+                angle += Math.PI;
             if (y < 0.0 & x > 0.0)
-                num += 6.283185307179586;
-            return num;
+                angle += 2 * Math.PI;
+            return angle;
         }
 
         public double ATan2d(double y, double x)
@@ -28,47 +27,44 @@ namespace WELLANO.GSatMicroToolkit
         private void ConvertCoordinates(DateTime time, double latitude, double longitude, double ra, double dec,
             ref double altitude, ref double azimuth)
         {
-            var num1 = LocalSiderealTime(time, longitude);
+            var siderealTime = LocalSiderealTime(time, longitude);
             // Hour angle (LST - ra) is in hours, so 15.0 turns it into degrees before RADS; dec is
             // used as radians without conversion.
-            var num2 = Math.Cos(15.0 * (num1 - ra) * RADS) * Math.Cos(dec);
-            var num3 = Math.Sin(15.0 * (num1 - ra) * RADS) * Math.Cos(dec);
-            var num4 = Math.Sin(dec);
-            var x = num2 * Math.Sin(latitude * RADS) - num4 * Math.Cos(latitude * RADS);
-            double y = num3;
-            double num5 = (num2 * Math.Cos(latitude * RADS)) + (num4 * Math.Sin(latitude * RADS));
+            var equatorialX = Math.Cos(15.0 * (siderealTime - ra) * RADS) * Math.Cos(dec);
+            var y = Math.Sin(15.0 * (siderealTime - ra) * RADS) * Math.Cos(dec);
+            var equatorialZ = Math.Sin(dec);
+            var x = equatorialX * Math.Sin(latitude * RADS) - equatorialZ * Math.Cos(latitude * RADS);
+            double z = (equatorialX * Math.Cos(latitude * RADS)) + (equatorialZ * Math.Sin(latitude * RADS));
             // Adding 180 and wrapping with Rev gives an azimuth in [0, 360).
             azimuth = Rev(ATan2d(y, x) + 180.0);
-            altitude = ATan2d(num5, Math.Sqrt(x * x + y * y));
+            altitude = ATan2d(z, Math.Sqrt(x * x + y * y));
         }
 
         private double LocalSiderealTime(DateTime time, double longitude)
         {
-            var num = SiderealTime(time);
+            var midnightSiderealTime = SiderealTime(time);
             var hour = time.Hour;
             var minute = time.Minute;
             var second = time.Second;
             // Sidereal time at 0h on the date, plus elapsed clock time scaled by 1.00273790935
             // sidereal hours per solar hour; 12h solar adds about 12.0329h.
-            var num2 = num + (1.00273790935 * (hour + (((minute + (second / 60.0)) / 60.0))));
-            double num3 = longitude / 15.0;
+            var localSiderealTime = midnightSiderealTime + (1.00273790935 * (hour + (((minute + (second / 60.0)) / 60.0))));
             // Adds east longitude in hours (degrees / 15), then wraps into 0–24; a result of
             // exactly 24.0 is left as is.
-            for (num2 += num3; num2 < 0.0; num2 += 24.0)
+            for (localSiderealTime += longitude / 15.0; localSiderealTime < 0.0; localSiderealTime += 24.0)
             {
             }
-            for (; num2 > 24.0; num2 -= 24.0)
+            for (; localSiderealTime > 24.0; localSiderealTime -= 24.0)
             {
             }
-            return num2;
+            return localSiderealTime;
         }
 
         public double SiderealTime(DateTime time)
         {
             // Julian centuries from J2000.0 (JD 2451545.0).
-            var num1 = (JulianDate(time) - 2451545.0) / 36525.0;
-            var num2 = 100.46061837 + (num1 * (36000.770053608 + (num1 * (0.000387933 - (num1 / 38710000.0)))));
-            return Rev(num2) / 15.0;
+            var centuries = (JulianDate(time) - 2451545.0) / 36525.0;
+            return Rev(100.46061837 + (centuries * (36000.770053608 + (centuries * (0.000387933 - (centuries / 38710000.0)))))) / 15.0;
         }
 
         private double Rev(double angle)
@@ -85,19 +81,19 @@ namespace WELLANO.GSatMicroToolkit
 
         private double JulianDate(DateTime time)
         {
-            var num1 = time.Month;
+            var month = time.Month;
             var year = time.Year;
             // January and February count as months 13 and 14 of the previous year, so the leap day
             // falls at the end of the counted year.
-            if (num1 < 3)
+            if (month < 3)
             {
-                num1 += 12;
+                month += 12;
                 --year;
             }
-            var num2 = Math.Floor(year / 100.0);
+            var century = Math.Floor(year / 100.0);
             // Gregorian century correction; for year 2000 it is 2 - 20 + 5 = -13.
-            var num3 = (2.0 - num2) + Math.Floor(num2 / 4.0);
-            return (Math.Floor(365.25 * (year + 4716)) + Math.Floor(30.6001 * (num1 + 1)) + time.Day + num3) - 1524.5;
+            var centuryCorrection = (2.0 - century) + Math.Floor(century / 4.0);
+            return (Math.Floor(365.25 * (year + 4716)) + Math.Floor(30.6001 * (month + 1)) + time.Day + centuryCorrection) - 1524.5;
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace WELLANO.GSatMicroToolkit
        // signal bars.
        if (snr >= 0.0)
        {
-         satelliteImage = (Image) this._glonassSatActiveImage;
+         satelliteImage = this._glonassSatActiveImage;
          Image image;
          // SNR in dB-Hz is bucketed into five bars with steps of 6.75 above 25. For example, 35
          // gives bar 2 and 46 gives bar 4.
@@ -37,11 +37,10 @@ namespace WELLANO.GSatMicroToolkit
          else
            image = this._signalBar4Image;
          // Signal bars are offset below and to the right of the satellite icon's location.
-         Point location1 = new Point(location.X + 5, location.Y + 18);
-         this.DrawImage(graphics, image, location1);
+         this.DrawImage(graphics, image, new Point(location.X + 5, location.Y + 18));
        }
        else
-         satelliteImage = (Image) this._glonassSatInactiveImage;
+         satelliteImage = this._glonassSatInactiveImage;
        this.DrawImage(graphics, satelliteImage, location);
        SizeF sizeF = graphics.MeasureString(label, inactiveSatelliteFont);
        // The label is centred on x, and its bottom sits 14 pixels above the icon's location.
@@ -54,7 +53,7 @@ namespace WELLANO.GSatMicroToolkit
        Font inactiveSatelliteFont = this._inactiveSatelliteFont;
        if (snr >= 0.0)
        {
-         satelliteImage = (Image) this._galileoSatActiveImage;
+         satelliteImage = this._galileoSatActiveImage;
          Image image;
          if (snr <= 25.0)
            image = this._signalBar0Image;
@@ -66,11 +65,10 @@ namespace WELLANO.GSatMicroToolkit
            image = this._signalBar3Image;
          else
            image = this._signalBar4Image;
-         Point location1 = new Point(location.X + 5, location.Y + 18);
-         this.DrawImage(graphics, image, location1);
+         this.DrawImage(graphics, image, new Point(location.X + 5, location.Y + 18));
        }
        else
-         satelliteImage = (Image) this._galileoSatInactiveImage;
+         satelliteImage = this._galileoSatInactiveImage;
        this.DrawImage(graphics, satelliteImage, location);
        SizeF sizeF = graphics.MeasureString(label, inactiveSatelliteFont);
        this.DrawLabel(graphics, label, inactiveSatelliteFont, location.X - (int) sizeF.Width / 2, location.Y - 14 - (int) sizeF.Height);
@@ -82,7 +80,7 @@ namespace WELLANO.GSatMicroToolkit
        Font inactiveSatelliteFont = this._inactiveSatelliteFont;
        if (snr >= 0.0)
        {
-         satelliteImage = (Image) this._sbasSatActiveImage;
+         satelliteImage = this._sbasSatActiveImage;
          Image image;
          if (snr <= 25.0)
            image = this._signalBar0Image;
@@ -94,11 +92,10 @@ namespace WELLANO.GSatMicroToolkit
            image = this._signalBar3Image;
          else
            image = this._signalBar4Image;
-         Point location1 = new Point(location.X + 5, location.Y + 18);
-         this.DrawImage(graphics, image, location1);
+         this.DrawImage(graphics, image, new Point(location.X + 5, location.Y + 18));
        }
        else
-         satelliteImage = (Image) this._sbasSatInactiveImage;
+         satelliteImage = this._sbasSatInactiveImage;
        this.DrawImage(graphics, satelliteImage, location);
        SizeF sizeF = graphics.MeasureString(label, inactiveSatelliteFont);
        this.DrawLabel(graphics, label, inactiveSatelliteFont, location.X - (int) sizeF.Width / 2, location.Y - 14 - (int) sizeF.Height);
@@ -122,8 +119,8 @@ namespace WELLANO.GSatMicroToolkit
        SolidBrush textBrush = new SolidBrush(Color.White);
        // The black copy is drawn first and the white copy one pixel up and left on top of it,
        // giving a drop shadow that keeps the label readable over the globe.
-       graphics.DrawString(labelText, labelFont, (Brush) shadowBrush, (float) x, (float) y);
-       graphics.DrawString(labelText, labelFont, (Brush) textBrush, (float) (x - 1), (float) (y - 1));
+       graphics.DrawString(labelText, labelFont, shadowBrush, x, y);
+       graphics.DrawString(labelText, labelFont, textBrush, x - 1, y - 1);
        shadowBrush.Dispose();
        textBrush.Dispose();
      }
@@ -136,7 +133,7 @@ namespace WELLANO.GSatMicroToolkit
          // because the update methods touch controls.
          if (this.InvokeRequired)
          {
-           this.BeginInvoke((Delegate) new MethodInvoker(this.GSatMicroPositionUpdated));
+           this.BeginInvoke(new MethodInvoker(this.GSatMicroPositionUpdated));
          }
          else
          {
@@ -214,28 +211,28 @@ namespace WELLANO.GSatMicroToolkit
              if (this._newSimulatedMapBitmap != null)
              {
                this._newSimulatedMapBitmap.Dispose();
-               this._newSimulatedMapBitmap = (Bitmap) null;
+               this._newSimulatedMapBitmap = null;
              }
              if (this._simulatedDayNightBitmap != null)
              {
                this._simulatedDayNightBitmap.Dispose();
-               this._simulatedDayNightBitmap = (Bitmap) null;
+               this._simulatedDayNightBitmap = null;
              }
              int height = this.SimulatedSatsPictureBox.Height;
              if (this.SimulatedSatsPictureBox.Width < this.SimulatedSatsPictureBox.Height)
                height = this.SimulatedSatsPictureBox.Width;
-             Bitmap MAP1 = new Bitmap(height, height);
-             Bitmap MAP2 = new Bitmap(height, height);
-             TextureMap.SphereMap(this._simulatedWorldBitmap, MAP1, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
-             this._newSimulatedMapBitmap = MAP1;
+             Bitmap globeBitmap = new Bitmap(height, height);
+             Bitmap dayNightGlobeBitmap = new Bitmap(height, height);
+             TextureMap.SphereMap(this._simulatedWorldBitmap, globeBitmap, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
+             this._newSimulatedMapBitmap = globeBitmap;
              this.SunPosition(Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, out this._simulatedSunAzimuth, out this._simulatedSunElevation);
              this._simulatedSunPositionValid = true;
              this.MoonPosition(Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, ref this._simulatedMoonAzimuth, ref this._simulatedMoonElevation);
              this._simulatedMoonPositionValid = true;
              Bitmap dayNightBitmap = this.CreateSimulatedDayNightBitmap();
-             TextureMap.SphereMap(dayNightBitmap, MAP2, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
+             TextureMap.SphereMap(dayNightBitmap, dayNightGlobeBitmap, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
              dayNightBitmap.Dispose();
-             this._simulatedDayNightBitmap = MAP2;
+             this._simulatedDayNightBitmap = dayNightGlobeBitmap;
            }
          }
          this.RequestSimulatedPicturesUpdate();
@@ -260,24 +257,24 @@ namespace WELLANO.GSatMicroToolkit
              if (this._newMapBitmap != null)
              {
                this._newMapBitmap.Dispose();
-               this._newMapBitmap = (Bitmap) null;
+               this._newMapBitmap = null;
              }
              if (this._dayNightBitmap != null)
              {
                this._dayNightBitmap.Dispose();
-               this._dayNightBitmap = (Bitmap) null;
+               this._dayNightBitmap = null;
              }
              // The globe is square, sized by the smaller side of the picture box.
              int height = this.GNSSSatsPictureBox.Height;
              if (this.GNSSSatsPictureBox.Width < this.GNSSSatsPictureBox.Height)
                height = this.GNSSSatsPictureBox.Width;
-             Bitmap MAP1 = new Bitmap(height, height);
-             Bitmap MAP2 = new Bitmap(height, height);
+             Bitmap globeBitmap = new Bitmap(height, height);
+             Bitmap dayNightGlobeBitmap = new Bitmap(height, height);
              // Projects the flat world map onto a sphere seen from above the stored position.
              // 6378.14 is the Earth radius in km and 30000 is the viewing distance passed to
              // SphereMap.
-             TextureMap.SphereMap(this._worldBitmap, MAP1, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
-             this._newMapBitmap = MAP1;
+             TextureMap.SphereMap(this._worldBitmap, globeBitmap, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
+             this._newMapBitmap = globeBitmap;
              this.SunPosition(Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, out this._sunAzimuth, out this._sunElevation);
              this._sunPositionValid = true;
              this.MoonPosition(Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, ref this._moonAzimuth, ref this._moonElevation);
@@ -285,9 +282,9 @@ namespace WELLANO.GSatMicroToolkit
              // The day/night overlay is rendered flat first, then projected with the same
              // parameters as the map, so the two globes line up pixel for pixel.
              Bitmap dayNightBitmap = this.CreateDayNightBitmap();
-             TextureMap.SphereMap(dayNightBitmap, MAP2, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
+             TextureMap.SphereMap(dayNightBitmap, dayNightGlobeBitmap, 6378.14, Properties.Settings.Default.Latitude, Properties.Settings.Default.Longitude, 30000.0);
              dayNightBitmap.Dispose();
-             this._dayNightBitmap = MAP2;
+             this._dayNightBitmap = dayNightGlobeBitmap;
            }
          }
          this.RequestPicturesUpdate();
@@ -305,7 +302,7 @@ namespace WELLANO.GSatMicroToolkit
        int day = universalTime.Day;
        // Local solar time in minutes: UT minutes plus 4 minutes for each degree of east longitude.
        // For example, 12:00 UT at longitude -90 gives 720 - 360 = 360, which is 06:00 local.
-       double minutes = (double) universalTime.Hour * 60.0 + (double) universalTime.Minute + 4.0 * longitude;
+       double minutes = universalTime.Hour * 60.0 + universalTime.Minute + 4.0 * longitude;
        // Wrapping past midnight also moves the day. The day may then become 0 or exceed the month
        // length. The linear day count on the next lines absorbs that, so no calendar normalisation
        // is needed.
@@ -335,7 +332,7 @@ namespace WELLANO.GSatMicroToolkit
        // Centuries from the J2000.0 epoch. The day count is built from years since 1976 and a
        // March-based month index; 8707.5 shifts that origin to J2000.0, so a value of 0 means noon
        // on 1 January 2000 UT.
-       double centuries = (minutes / 60.0 / 24.0 + (double) day + Math.Floor(30.6 * (double) month + 0.5) + Math.Floor(365.25 * (double) (year - 1976)) - 8707.5) / 36525.0;
+       double centuries = (minutes / 60.0 / 24.0 + day + Math.Floor(30.6 * month + 0.5) + Math.Floor(365.25 * (year - 1976)) - 8707.5) / 36525.0;
        double meanAnomalyDeg = 357.528 + 35999.05 * centuries;
        // Reduces the anomaly to 0..360 degrees before converting to radians. Math.Floor also
        // handles negative values, so -10 becomes 350.
@@ -360,7 +357,7 @@ namespace WELLANO.GSatMicroToolkit
        {
          // Acos returns 0..pi, so the hour-angle sign decides east or west of the meridian. When
          // hourAngle is 0, Math.Sign gives 0 and the product is 0, so azimuth becomes 180.
-         double signedAzimuth = (double) (Math.Sign(azimuthAngle) * Math.Sign(hourAngle)) * azimuthAngle;
+         double signedAzimuth = Math.Sign(azimuthAngle) * Math.Sign(hourAngle) * azimuthAngle;
          azimuth = 180 - Convert.ToInt32(signedAzimuth * DEGS);
          elevation = altitude * DEGS;
        }
@@ -442,7 +439,7 @@ namespace WELLANO.GSatMicroToolkit
        // This method calls SunPosition once per pixel, 524288 calls, so it runs on the map update
        // thread rather than on the UI thread.
        Bitmap bitmap = new Bitmap(1024, 512, PixelFormat.Format32bppArgb);
-       Graphics graphics = Graphics.FromImage((Image) bitmap);
+       Graphics graphics = Graphics.FromImage(bitmap);
        // SourceCopy makes each 1x1 fill replace the pixel's alpha instead of blending. Without it,
        // transparent day pixels would leave nothing, and night pixels would mix with earlier
        // content.
@@ -465,7 +462,7 @@ namespace WELLANO.GSatMicroToolkit
            // through.
            if (elevation > 0.0)
            {
-             graphics.FillRectangle((Brush) dayBrush, column, row, 1, 1);
+             graphics.FillRectangle(dayBrush, column, row, 1, 1);
            }
            else
            {
@@ -473,7 +470,7 @@ namespace WELLANO.GSatMicroToolkit
              // 5.1 degrees below. For example, -2 degrees gives alpha 100. Colour comes from the
              // same pixel of the night world image, so that image must be at least 1024x512.
              nightBrush.Color = Color.FromArgb(Convert.ToInt32(Math.Min(255.0, -elevation * 50.0)), this._nightWorldBitmap.GetPixel(column, row));
-             graphics.FillRectangle((Brush) nightBrush, column, row, 1, 1);
+             graphics.FillRectangle(nightBrush, column, row, 1, 1);
            }
          }
        }
@@ -488,7 +485,7 @@ namespace WELLANO.GSatMicroToolkit
        SolidBrush dayBrush = new SolidBrush(Color.Transparent);
        SolidBrush nightBrush = new SolidBrush(Color.Transparent);
        Bitmap bitmap = new Bitmap(1024, 512, PixelFormat.Format32bppArgb);
-       Graphics graphics = Graphics.FromImage((Image) bitmap);
+       Graphics graphics = Graphics.FromImage(bitmap);
        graphics.CompositingMode = CompositingMode.SourceCopy;
        graphics.Clear(Color.Transparent);
        for (int row = 0; row < bitmap.Height; ++row)
@@ -502,12 +499,12 @@ namespace WELLANO.GSatMicroToolkit
            this.SunPosition(latitude, longitude, out azimuth, out elevation);
            if (elevation > 0.0)
            {
-             graphics.FillRectangle((Brush) dayBrush, column, row, 1, 1);
+             graphics.FillRectangle(dayBrush, column, row, 1, 1);
            }
            else
            {
              nightBrush.Color = Color.FromArgb(Convert.ToInt32(Math.Min(255.0, -elevation * 50.0)), this._simulatedNightWorldBitmap.GetPixel(column, row));
-             graphics.FillRectangle((Brush) nightBrush, column, row, 1, 1);
+             graphics.FillRectangle(nightBrush, column, row, 1, 1);
            }
          }
        }
@@ -551,35 +548,31 @@ namespace WELLANO.GSatMicroToolkit
        Match match = regex.Match(control.Name);
        if (match.Success)
          int.TryParse(match.Groups[1].ToString(), out paramIndex);
-       string s = control.Text;
-       int value;
-       int.TryParse(s, out value);
        int minimum = 0;
        int maximum = 0;
        this.getParamsRange(paramIndex, ref minimum, ref maximum);
-       string str;
+       string toolTipText;
        if (control is TextBox)
        {
-         str = string.Format("{0} \n{1} {2} \n{3} {4} \n{5} {6}", (object) GSatMicroCmdsDescriptions[paramIndex], (object) "Minimum: ", (object) minimum, (object) "Maximum: ", (object) maximum, (object) "Default value:", (object) GSatMicroCmdsDefaults[paramIndex]);
+         toolTipText = string.Format("{0} \n{1} {2} \n{3} {4} \n{5} {6}", GSatMicroCmdsDescriptions[paramIndex], "Minimum: ", minimum, "Maximum: ", maximum, "Default value:", GSatMicroCmdsDefaults[paramIndex]);
        }
        else if (control is ComboBox && !(control is CheckBoxComboBox))
        {
-         ComboBox comboBox = (ComboBox) control;
          // For a plain combo box, the default is stored as an index into reportFormatsList.
-         str = string.Format("{0} \n{1} {2}", (object) GSatMicroCmdsDescriptions[paramIndex], (object) "Default value:", (object) GSatMicroToolkitMainForm.reportFormatsList[int.Parse(GSatMicroCmdsDefaults[paramIndex])]);
+         toolTipText = string.Format("{0} \n{1} {2}", GSatMicroCmdsDescriptions[paramIndex], "Default value:", GSatMicroToolkitMainForm.reportFormatsList[int.Parse(GSatMicroCmdsDefaults[paramIndex])]);
        }
        else if (control is CheckBoxComboBox)
        {
-         str = string.Format("{0} \n{1} {2}", (object) GSatMicroCmdsDescriptions[paramIndex], (object) "Default value:", (object) "All ON");
+         toolTipText = string.Format("{0} \n{1} {2}", GSatMicroCmdsDescriptions[paramIndex], "Default value:", "All ON");
        }
        else if (control is ToggleSwitch)
        {
          // A toggle default of "1" is shown as Yes; any other number is shown as No.
-         str = string.Format("{0} \n{1} {2}", (object) GSatMicroCmdsDescriptions[paramIndex], (object) "Default value:", (object) (int.Parse(GSatMicroCmdsDefaults[paramIndex]) == 1 ? "Yes" : "No"));
+         toolTipText = string.Format("{0} \n{1} {2}", GSatMicroCmdsDescriptions[paramIndex], "Default value:", int.Parse(GSatMicroCmdsDefaults[paramIndex]) == 1 ? "Yes" : "No");
        }
        else
-         str = !(control is Label) ? string.Format("{0} \n{1} {2}", (object) GSatMicroCmdsDescriptions[paramIndex], (object) "Default value:", (object) GSatMicroCmdsDefaults[paramIndex]) : string.Format("{0}", (object) GSatMicroCmdsDescriptions[paramIndex]);
-       this.ControlsToolTip.SetToolTip((Control) sender, str);
+         toolTipText = !(control is Label) ? string.Format("{0} \n{1} {2}", GSatMicroCmdsDescriptions[paramIndex], "Default value:", GSatMicroCmdsDefaults[paramIndex]) : string.Format("{0}", GSatMicroCmdsDescriptions[paramIndex]);
+       this.ControlsToolTip.SetToolTip(control, toolTipText);
      }
 
      /// <summary>
@@ -606,11 +599,9 @@ namespace WELLANO.GSatMicroToolkit
          {
            CheckBox checkBox = GSatMicroToolkitMainForm.staticForm.Controls.Find("Param" + currControlIdx.ToString() + "CheckBox", true).FirstOrDefault<Control>() as CheckBox;
            pictureBox = GSatMicroToolkitMainForm.staticForm.Controls.Find("Param" + currControlIdx.ToString() + "Image", true).FirstOrDefault<Control>() as PictureBox;
-           string key = GSatMicroToolkitMainForm.GSatMicroCmdsDescription.FirstOrDefault<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (x => x.Value == GSatMicroToolkitMainForm.GSatMicroCmds.FirstOrDefault<KeyValuePair<string, int>>((Func<KeyValuePair<string, int>, bool>) (y => y.Value == currControlIdx)).Key)).Key;
            // The label control's runtime type name selects which editor is enabled. A type not
            // listed only resets the LED image.
-           string name = GetControlByName("Param" + currControlIdx.ToString() + "Label").GetType().ToString();
-           switch (name)
+           switch (GetControlByName("Param" + currControlIdx.ToString() + "Label").GetType().ToString())
            {
              case "System.Windows.Forms.TextBox":
                TextBox textBox = GSatMicroToolkitMainForm.staticForm.Controls.Find("Param" + currControlIdx.ToString() + "Label", true).FirstOrDefault<Control>() as TextBox;
@@ -619,7 +610,7 @@ namespace WELLANO.GSatMicroToolkit
                if (!checkBox.Checked)
                {
                  checkBox.Checked = true;
-                 pictureBox.Image = (Image) Properties.Resources.grey_led;
+                 pictureBox.Image = Properties.Resources.grey_led;
                  textBox.BackColor = SystemColors.Window;
                  textBox.Enabled = true;
                  break;
@@ -630,7 +621,7 @@ namespace WELLANO.GSatMicroToolkit
                if (!checkBox.Checked)
                {
                  checkBox.Checked = true;
-                 pictureBox.Image = (Image) Properties.Resources.grey_led;
+                 pictureBox.Image = Properties.Resources.grey_led;
                  numericUpDown.BackColor = SystemColors.Window;
                  numericUpDown.Enabled = true;
                  break;
@@ -641,7 +632,7 @@ namespace WELLANO.GSatMicroToolkit
                if (!checkBox.Checked)
                {
                  checkBox.Checked = true;
-                 pictureBox.Image = (Image) Properties.Resources.grey_led;
+                 pictureBox.Image = Properties.Resources.grey_led;
                  comboBox.BackColor = SystemColors.Window;
                  comboBox.Enabled = true;
                  break;
@@ -652,7 +643,7 @@ namespace WELLANO.GSatMicroToolkit
                if (!checkBox.Checked)
                {
                  checkBox.Checked = true;
-                 pictureBox.Image = (Image) Properties.Resources.grey_led;
+                 pictureBox.Image = Properties.Resources.grey_led;
                  checkBoxComboBox.BackColor = SystemColors.Window;
                  checkBoxComboBox.Enabled = true;
                  break;
@@ -663,13 +654,13 @@ namespace WELLANO.GSatMicroToolkit
                if (!checkBox.Checked)
                {
                  checkBox.Checked = true;
-                 pictureBox.Image = (Image) Properties.Resources.grey_led;
+                 pictureBox.Image = Properties.Resources.grey_led;
                  toggleSwitch.Enabled = true;
                  break;
                }
                break;
              default:
-               pictureBox.Image = (Image) Properties.Resources.grey_led;
+               pictureBox.Image = Properties.Resources.grey_led;
                break;
            }
            currControlIdx++;
@@ -679,9 +670,9 @@ namespace WELLANO.GSatMicroToolkit
        {
          // The first failure, such as a missing control for an index, stops the loop and shows the
          // exception message in the status label.
-         this.ConfigStatusLabel.Text = ex.Message.ToString();
+         this.ConfigStatusLabel.Text = ex.Message;
          if (pictureBox != null)
-           pictureBox.Image = (Image) Properties.Resources.grey_led;
+           pictureBox.Image = Properties.Resources.grey_led;
        }
      }
 
@@ -708,9 +699,9 @@ namespace WELLANO.GSatMicroToolkit
        }
        catch (Exception ex)
        {
-         this.ConfigStatusLabel.Text = ex.Message.ToString();
+         this.ConfigStatusLabel.Text = ex.Message;
          if (pictureBox != null)
-           pictureBox.Image = (Image) null;
+           pictureBox.Image = null;
        }
      }
 

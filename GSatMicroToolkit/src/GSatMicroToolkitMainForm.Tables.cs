@@ -530,7 +530,7 @@ namespace WELLANO.GSatMicroToolkit
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
             }
         }
 
