@@ -24,9 +24,6 @@ namespace WELLANO.GSatMicroToolkit
 {
     public partial class GSatMicroToolkitMainForm : Form
     {
-        #region Public variables
-        #endregion
-
         #region Processing traces in dataview
         /// <summary>
         /// Processing Cache traces

@@ -17,9 +17,6 @@ using WELLANO.GSatMircoTraceParser;
 using WELLANO.Shared;
 using Timer = System.Windows.Forms.Timer;
 
-/// <summary>
-/// Declare namespace
-/// </summary>
 namespace WELLANO.GSatMicroToolkit
 {
     /// <summary>
